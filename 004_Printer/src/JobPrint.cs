@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Collections;
+using System.Threading;
+using Printer.Objects;
+using System.Diagnostics;
+using Printer.Printer.Sqlite;
+namespace Printer
+{
+    /// <summary>
+    /// Keeps one job queue and one worker thread per printer Identity, plus a shared list of failed
+    /// jobs that a background thread retries.
+    /// </summary>
+    public class JobPrint
+    {
+        private static JobPrint singleInstance;
+        public static JobPrint GetSingleInstance()
+        {
+            if (singleInstance == null)
+            {
+                singleInstance = new JobPrint();
+            }
+            return singleInstance;
+        }
+
+        private Hashtable hbQueue = new Hashtable();
+        private Hashtable hbThread = new Hashtable();
+        private List<ErrorJob> errorQueue = new List<ErrorJob>();
+
+        /// <summary>
+        /// Maps printerId to printer Identity. Queues and threads are keyed by Identity, so printer
+        /// ids that resolve to the same Identity share them.
+        /// </summary>
+        private Hashtable hbPrintIdentity = new Hashtable();
+
+        /// <summary>
+        /// The first job for a printerId creates a printer through Factory only to learn its
+        /// Identity.
+        /// </summary>
+        public void AddJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        {
+            if (!hbPrintIdentity.ContainsKey(printerId))
+            {
+                global::Printer.Printer.BasePrinter printer = null;
+
+                printer = Factory.GetPrint(printerId);
+                hbPrintIdentity.Add(printerId, printer.Identity);
+            }
+            RunPrinterThread(printerId); //顺便将线程运行起来，它不会影响本次任务添加队列
+            Queue printerJobQueue = null;
+            if (!hbQueue.ContainsKey(hbPrintIdentity[printerId]))
+            {
+                hbQueue[hbPrintIdentity[printerId]] = new Queue();
+            }
+            printerJobQueue = (Queue)hbQueue[hbPrintIdentity[printerId]];
+            Monitor.Enter(printerJobQueue);
+
+            try
+            {
+                printerJobQueue.Enqueue(printObject);
+            }
+            catch (Exception)
+            {
+
+            }
+
+            Monitor.Exit(printerJobQueue);
+            
+        }
+        /// <summary>
+        /// Dequeue throws on an empty queue. That is caught and null is returned, which the worker
+        /// treats as nothing to do.
+        /// </summary>
+        public global::Printer.Printer.PrintObject DequeueJob(string printerId)
+        {
+            Queue printerJobQueue=(Queue)hbQueue[hbPrintIdentity[printerId]];
+            if (printerJobQueue != null)
+            {
+                try
+                {
+                    Monitor.Enter(printerJobQueue);
+
+                    global::Printer.Printer.PrintObject printObject = null;
+                    try
+                    {
+                        printObject = (global::Printer.Printer.PrintObject)printerJobQueue.Dequeue();
+                    }
+                    catch (Exception)
+                    {
+
+                    }
+                    Monitor.Exit(printerJobQueue);
+
+                    return printObject;
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// The thread is named after the Identity, and the worker reads its own name to find its
+        /// printerId. Start is skipped while the thread is running, suspended or sleeping, which
+        /// covers its 400 ms pause.
+        /// </summary>
+        public void RunPrinterThread(string printerId)
+        {
+            Thread thrad = null;
+            
+            if (!hbThread.Contains(hbPrintIdentity[printerId]))
+            {
+                thrad =  new Thread(new ThreadStart(ThreadRunFunction));
+                thrad.Name = hbPrintIdentity[printerId].ToString();
+                hbThread[hbPrintIdentity[printerId]] = thrad;
+            }
+            thrad = (Thread)hbThread[hbPrintIdentity[printerId]];
+
+          Monitor.Enter(thrad);
+            
+            if (thrad.ThreadState != System.Threading.ThreadState.Running && thrad.ThreadState != System.Threading.ThreadState.Suspended && thrad.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+            {
+                thrad.Start();
+            }
+
+            Monitor.Exit(thrad);
+        }
+
+        private Thread errorThread;
+        public void RunErrorRetryThread()
+        {
+            if (errorThread == null)
+            {
+                errorThread = new Thread(new ThreadStart(ThreadRunFunctionErrorRetry));
+                errorThread.Name = "ERROR RETRY THREAD !!!!!!";
+            }
+
+            Monitor.Enter(errorThread);
+
+            if (errorThread.ThreadState != System.Threading.ThreadState.Running && errorThread.ThreadState != System.Threading.ThreadState.Suspended && errorThread.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+            {
+                errorThread.Start();
+            }
+
+            Monitor.Exit(errorThread);
+        }
+
+        /// <summary>
+        /// Returns the first printerId mapped to the identity, or "" when none is.
+        /// </summary>
+        public string GetPrinterIdByIdentify(string identity)
+        {
+            foreach(DictionaryEntry s in hbPrintIdentity)
+            {
+                string key = s.Key.ToString();
+                if (identity == s.Value.ToString())
+                {
+                    return key;
+                }
+            }
+            return "";
+        }
+
+        private void ThreadRunFunction()
+        {
+            string idy = Thread.CurrentThread.Name;
+
+            string printerId = GetPrinterIdByIdentify(idy);
+
+            
+            while (true)
+            {
+                lock (printerId)
+                {
+                    global::Printer.Printer.PrintObject obj = DequeueJob(printerId);
+                    if (obj != null)
+                    {
+                        ExecuteJob(printerId, obj);
+                    }
+
+                    Trace.WriteLine("222222222222222222=" + (obj == null ? "null" : " okok "));
+                }
+                // Polls every 400 ms, so a new job can wait up to that long before printing.
+                System.Threading.Thread.Sleep(400);
+            }
+        }
+
+        /// <summary>
+        /// Retries each failed job every 10 s. Retries pass ifErrorRetry as false, so a failure is
+        /// not queued again. A job is dropped once it prints or once RetryCount passes 100, that
+        /// is, after 101 attempts.
+        /// </summary>
+        private void ThreadRunFunctionErrorRetry()
+        {
+            int emptyCount = 0;
+            while (true)
+            {
+
+                int sc = 0;
+                Monitor.Enter(errorQueue);
+                sc = errorQueue.Count;
+                Monitor.Exit(errorQueue);
+
+                if (sc > 0)
+                {
+                    emptyCount = 0;
+                }
+                else
+                {
+                    emptyCount++;
+                }
+
+                // sc is a snapshot. After a removal, i steps back and sc is refreshed, so the next
+                // entry, now at index i, is not skipped.
+                for (int i = 0; i < sc; i++)
+                {
+                    Monitor.Enter(errorQueue);
+                    ErrorJob er = errorQueue[i];
+                    Monitor.Exit(errorQueue);
+
+
+                    bool ok = ExecuteJob(er.PrinterId, er.PrintObject, false);
+                    er.RetryCount++;
+
+                    if (ok || er.RetryCount > 100)
+                    {
+                        Monitor.Enter(errorQueue);
+                        errorQueue.Remove(errorQueue[i]);
+                        i--;
+                        sc = errorQueue.Count;
+                        Monitor.Exit(errorQueue);
+                    }
+                }
+
+                System.Threading.Thread.Sleep(10000);
+
+                // After 12 passes in a row with an empty list (about 120 s) the thread ends.
+                // Clearing errorThread lets the next failure start a new one.
+                if (emptyCount >= 12)
+                {
+                    errorThread = null;
+                    Thread.CurrentThread.Abort();
+                }
+            }
+        }
+
+        private bool ExecuteJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        {
+            return ExecuteJob(printerId, printObject, true);
+        }
+
+        /// <summary>
+        /// A job of any type not listed leaves suc true and counts as printed. The printer is
+        /// looked up through Factory on every call.
+        /// </summary>
+        private bool ExecuteJob(string printerId, global::Printer.Printer.PrintObject printObject, bool ifErrorRetry)
+        {
+            bool suc = true;
+
+            if (printObject.Type == global::Printer.Printer.PrintType.CODEBAR)
+            {
+                suc = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
+            }
+            else if (printObject.Type == global::Printer.Printer.PrintType.BILLLIST)
+            {
+                suc = Factory.GetPrint(printerId).PrintBillList((BillList)printObject.Data);
+            }
+            else if (printObject.Type == global::Printer.Printer.PrintType.BILL)
+            {
+                suc = Factory.GetPrint(printerId).PrintBill((Bill)printObject.Data);
+            }
+            else if (printObject.Type == global::Printer.Printer.PrintType.BILLORDER)
+            {
+                suc = Factory.GetPrint(printerId).PrintOrder((BillOrder)printObject.Data);
+            }
+
+            if (!suc)
+            {
+                if (ifErrorRetry)
+                {
+                    // Only first-time failures reach the retry list, and that list is shared by
+                    // all printers.
+                    ErrorJob e = new ErrorJob(printerId,printObject);
+                    Monitor.Enter(errorQueue);
+                    errorQueue.Add(e);
+                    Monitor.Exit(errorQueue);
+
+                    RunErrorRetryThread();
+                }
+                
+            }
+
+            return suc;
+        }
+    }
+
+    /// <summary>
+    /// A failed job and the number of times it has been retried.
+    /// </summary>
+    public class ErrorJob
+    {
+        private int retryCount=0;
+
+        public int RetryCount
+        {
+            get { return retryCount; }
+            set { retryCount = value; }
+        }
+
+        public string PrinterId
+        {
+            get { return printerId; }
+            set { printerId = value; }
+        }
+        private string printerId="";
+        private global::Printer.Printer.PrintObject printObject=null;
+
+        public global::Printer.Printer.PrintObject PrintObject
+        {
+            get { return printObject; }
+            set { printObject = value; }
+        }
+
+        public ErrorJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        {
+            this.printerId = printerId;
+            this.printObject = printObject;
+        }
+    }
+}
