@@ -259,7 +259,7 @@ namespace Printer
         {
             bool suc = true;
 
-            if (printObject.Type == global::Printer.Printer.PrintType.CODEBAR)
+            if (printObject.Type == global::Printer.Printer.PrintType.BARCODE)
             {
                 suc = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
             }

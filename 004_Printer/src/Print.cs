@@ -62,7 +62,7 @@ namespace Printer
                     // fromName fills BillOrder's table-name slot, which PrintOrder prints in the
                     // closing 【】 line.
                     JobPrint.GetSingleInstance().AddJob(top, new Printer.PrintObject(Printer.PrintType.BILLORDER,
-                         new BillOrder(CommonLib.ESystem.Setting.HotalName(), fromName, list)));
+                         new BillOrder(SynoDex.DAL.Factory.GetSetting().GetHotelName(), fromName, list)));
                 }
             }
             catch (Exception ex)

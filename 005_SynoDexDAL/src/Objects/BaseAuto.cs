@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using System.Data.OleDb;
 using System.Data;
 using System.Data.SqlClient;
-using Purview.Common;
 using System.IO;
 
 namespace SynoDex.DAL.Objects

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text.RegularExpressions;
-using Purview.Domain.core;
 
 namespace SynoDex.DAL.Objects
 {

@@ -125,6 +125,33 @@ namespace SynoDex.DAL.Objects
 		/// </summary>
 		Deleted
 	}
+
+	/// <summary>
+	/// tableinfo（订单）状态
+	/// </summary>
+	public enum Etableinfostate
+	{
+		/// <summary>
+		/// 开台
+		/// </summary>
+		LOCK = 1,
+		/// <summary>
+		/// 预约
+		/// </summary>
+		CONSUME = 2
+	}
+
+	/// <summary>
+	/// tableitem（点菜）状态
+	/// </summary>
+	public enum Emenuitemstate
+	{
+		CANCEL = 0,
+		NEW = 1,
+		DOWN = 2,
+		UP = 3,
+		DELETE = 4
+	}
 }
 
 namespace SynoDex.DAL.Common

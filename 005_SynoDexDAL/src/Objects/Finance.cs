@@ -20,7 +20,7 @@ namespace SynoDex.DAL.Objects
         {
             string sql = " select optioncode,optionname,isnull(b.paynumber,0) as je,a.reserve1 from systemoption a left join CashRecord b "
         +             " on a.optioncode = b.paystyle and  convert(varchar(10),b.billdate,120) = @date "
-        +             " and b.cashieruser = @userid where a.optionid = " + (int)Eoption.CashStyle + " and a.state = '1' order by a.orderid  ";
+        +             " and b.cashieruser = @userid where a.optionid = " + (int)Eoption.PAYSTYLE + " and a.state = '1' order by a.orderid  ";
 
             return DtQuery(sql, new SqlParameter[] { new SqlParameter("@date", dt ?? ""), new SqlParameter("@userid", userid ?? "") });
         }
@@ -94,7 +94,7 @@ namespace SynoDex.DAL.Objects
                         tsql +=
                         " insert into cashrecord(billDate,payDate,payStyle,payNumber,exchangeRate,cashierUser,financeUser) "
                         + " select @date,getdate(),optioncode," + numberName + ",reserve1,@cashier,@finance"
-                        + " from systemoption where optionid = " + (int)Eoption.CashStyle + " and optioncode = " + styleName + " " + TranError;
+                        + " from systemoption where optionid = " + (int)Eoption.PAYSTYLE + " and optioncode = " + styleName + " " + TranError;
                         paras.Add(new SqlParameter(styleName, de.Key.ToString()));
                         paras.Add(new SqlParameter(numberName, double.Parse(de.Value.ToString())));
                     }
@@ -121,7 +121,7 @@ namespace SynoDex.DAL.Objects
         {
             string sql = " select optioncode,optionname,isnull(b.paynumber,0) as je,a.reserve1 from systemoption a left join CashRecord b "
         +             " on a.optioncode = b.paystyle and  convert(varchar(10),b.billdate,120) = @date "
-        +             " and b.cashieruser = @userid where a.optionid = " + (int)Eoption.CashStyle + " and a.state = '1' order by a.orderid  ";
+        +             " and b.cashieruser = @userid where a.optionid = " + (int)Eoption.PAYSTYLE + " and a.state = '1' order by a.orderid  ";
 
             return DtQuery(sql, new SqlParameter[] { new SqlParameter("@date", dt ?? ""), new SqlParameter("@userid", userid ?? "") });
         }
@@ -181,7 +181,7 @@ namespace SynoDex.DAL.Objects
                         tsql +=
                         " insert into cashrecord(billDate,payDate,payStyle,payNumber,exchangeRate,cashierUser,financeUser) "
                         + " select @date,getdate(),optioncode," + numberName + ",reserve1,@cashier,@finance"
-                        + " from systemoption where optionid = " + (int)Eoption.CashStyle + " and optioncode = " + styleName + " " + TranError;
+                        + " from systemoption where optionid = " + (int)Eoption.PAYSTYLE + " and optioncode = " + styleName + " " + TranError;
                         paras.Add(new SqlParameter(styleName, de.Key.ToString()));
                         paras.Add(new SqlParameter(numberName, double.Parse(de.Value.ToString())));
                     }

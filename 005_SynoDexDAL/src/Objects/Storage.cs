@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Purview.SqlHelps;
 using System.Collections.Generic;
 
 namespace SynoDex.DAL.Objects
@@ -12,7 +11,7 @@ namespace SynoDex.DAL.Objects
 	/// method, caller values are bound as parameters, while dates and the approved state are
 	/// written into the SQL text.
 	/// </summary>
-	public class Storage:Purview.SqlHelps.SqlHelper
+	public class Storage:SqlHelper
 	{
 		public Storage()
 		{}

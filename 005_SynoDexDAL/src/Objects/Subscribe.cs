@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Purview.Core;
 
 namespace SynoDex.DAL.Objects
 {
@@ -102,7 +101,7 @@ namespace SynoDex.DAL.Objects
 		/// </summary>
 		public DataTable GetSubscribeDeskInfoById(string id)
 		{
-			string strSql = " select a.* from systemoption a,subscribe b where a.optioncode = b.tableid and a.optionid = "+((int)SynodexAttribute.SystemOption.Desk).ToString()+" and b.id = @id";
+			string strSql = " select a.* from systemoption a,subscribe b where a.optioncode = b.tableid and a.optionid = "+((int)Eoption.TABLE).ToString()+" and b.id = @id";
 			return DtQuery(strSql,new SqlParameter("@id",id ?? ""));
 		}
 
@@ -186,7 +185,7 @@ namespace SynoDex.DAL.Objects
 			// Inner joins: a booking with no matching period, desk option or staff row is not
 			// returned.
 			string strSql = @"  select a.*,b.optionname as periodname,c.optionname as tablename,d.pb_name as username from subscribe a,systemoption b,systemoption c,pb_staff d where "+
-				@" a.period = b.optioncode and b.optionid = "+((int)SynodexAttribute.SystemOption.Period).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)SynodexAttribute.SystemOption.Desk).ToString()+@"  "+
+				@" a.period = b.optioncode and b.optionid = "+((int)Eoption.PERIOD).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)Eoption.TABLE).ToString()+@"  "+
 				@" and a.userid = d.pb_login_id and a.id = "+id.ToString()+@"  ";
 			return DtQuery(strSql);
 		}
@@ -229,7 +228,7 @@ namespace SynoDex.DAL.Objects
 		public DataTable GetSubscibeBySaleId(string saleid)
 		{
 			string strSql = @"  select a.*,b.optionname as periodname,c.optionname as tablename,d.pb_name as username from subscribe a,systemoption b,systemoption c,pb_staff d where "+
-				@" a.period = b.optioncode and b.optionid = "+((int)SynodexAttribute.SystemOption.Period).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)SynodexAttribute.SystemOption.Desk).ToString()+@"  "+
+				@" a.period = b.optioncode and b.optionid = "+((int)Eoption.PERIOD).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)Eoption.TABLE).ToString()+@"  "+
 				@" and a.userid = d.pb_login_id and a.saleid = @saleid  ";
 			return DtQuery(strSql,new SqlParameter("@saleid",saleid ?? ""));
 		}
@@ -247,8 +246,8 @@ namespace SynoDex.DAL.Objects
 			}
 
 			string strSql = @" select a.*,b.optionname as periodname,c.optionname as tablename,d.pb_name as username,e.optionname as subscribename from subscribe a,systemoption b,systemoption c,pb_staff d,systemoption e where "+
-				@" a.period = b.optioncode and b.optionid = "+((int)SynodexAttribute.SystemOption.Period).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)SynodexAttribute.SystemOption.Desk).ToString()+@"  "+
-				@" and a.subscribetype = e.optioncode and e.optionid = "+((int)SynodexAttribute.SystemOption.SubscribeDeskType).ToString()+@" and a.userid = d.pb_login_id and tm >= @begin and tm < @end "+strState+@" order by id ";
+				@" a.period = b.optioncode and b.optionid = "+((int)Eoption.PERIOD).ToString()+@" and a.tableid = c.optioncode and c.optionid = "+((int)Eoption.TABLE).ToString()+@"  "+
+				@" and a.subscribetype = e.optioncode and e.optionid = "+((int)Eoption.SUBSCRIBETYPE).ToString()+@" and a.userid = d.pb_login_id and tm >= @begin and tm < @end "+strState+@" order by id ";
 
 			return DtQuery(strSql,
 				new SqlParameter("@begin",begin ?? ""),

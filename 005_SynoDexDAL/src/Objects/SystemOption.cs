@@ -46,7 +46,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public string GetMachineObject(string machine)
         {
-            string sql = " select reserve1 from systemoption where optionid = " + (int)Eoption.MachineOption + " and optionname = @machine ";
+            string sql = " select reserve1 from systemoption where optionid = " + (int)Eoption.MACHINE + " and optionname = @machine ";
             DataTable dt = DtQuery(sql, new SqlParameter[] { new SqlParameter("@machine", machine ?? "") });
 
             if (dt != null && dt.Rows.Count > 0)
@@ -63,7 +63,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public string GetMachineType(string machine)
         {
-            string sql = " select reserve2 from systemoption where optionid = " + (int)Eoption.MachineOption + " and optionname = @machine ";
+            string sql = " select reserve2 from systemoption where optionid = " + (int)Eoption.MACHINE + " and optionname = @machine ";
             
             DataTable dt = DtQuery(sql, new SqlParameter[] { new SqlParameter("@machine", machine ?? "") });
             if (dt != null && dt.Rows.Count > 0)

@@ -830,7 +830,7 @@ namespace SynoDex.DAL.Objects
                     @"     and b.largess <> '1' and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') " +
                     @"    and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') in (select setting from setting where identifier = 'BillItemValidState') group by a.id,a.tableid " +
                     @"     )  " +
-                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @"  order by b.tableid,b.t,b.id  ";
+                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  order by b.tableid,b.t,b.id  ";
 
             System.Data.DataTable dtTable = this.DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()) });
 
@@ -869,7 +869,7 @@ namespace SynoDex.DAL.Objects
                     @"      union all " +
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @" ) b on a.optioncode = b.tableid " +
-                    @"    where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @"  " +
+                    @"    where a.optionid = " + (int)Eoption.TABLE + @"  " +
                     @"  ) a where optioncode = @id order by a.t ";
 
             return this.ScalarQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@id", id) }).ToString();
@@ -890,7 +890,7 @@ namespace SynoDex.DAL.Objects
                         @"      union all " +
                         @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                         @" ) b on a.optioncode = b.tableid " +
-                        @"    where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @"  " +
+                        @"    where a.optionid = " + (int)Eoption.TABLE + @"  " +
                         @"  ) a where optioncode = @id order by a.t ";
 
                 DataTable dtTmp = DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@id", id) });
@@ -929,8 +929,8 @@ namespace SynoDex.DAL.Objects
                     @"      union all " +
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @" ) b on  a.optioncode = b.tableid " +
-                    @"  where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @" " + strWhere + " ) b " +
-                    @"  where a.optioncode = b.optioncode and b.state = '9' and a.optionid = " + (int)Eoption.TREATMENT_TABLE + @" order by a.orderid ";
+                    @"  where a.optionid = " + (int)Eoption.TABLE + @" " + strWhere + " ) b " +
+                    @"  where a.optioncode = b.optioncode and b.state = '9' and a.optionid = " + (int)Eoption.TABLE + @" order by a.orderid ";
 
             return this.DtQuery(strSQL, new[] { Param("@datetm", datetm), Param("@period", period), Param("@deskclass", deskclass) });
         }
@@ -951,12 +951,12 @@ namespace SynoDex.DAL.Objects
                     @"  group by a.tableid " +
                     @"   )  " +
                     @"  b on a.optioncode = b.tableid " +
-                    @"  where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @" " +
+                    @"  where a.optionid = " + (int)Eoption.TABLE + @" " +
                     @" ) b,pb_staff c,Systemoption d " +
                     @"  where a.optioncode = b.optioncode " +
                     @" and a.reserve2 = c.pb_login_id " +
                     @" and a.reserve1 = d.optioncode and d.optionid = " + (int)Eoption.DESKCLASS + @" " +
-                    @" and a.optionid = " + (int)Eoption.TREATMENT_TABLE + @" " +
+                    @" and a.optionid = " + (int)Eoption.TABLE + @" " +
                     @" and a.optioncode = @tableid  ";
 
             return this.DtQuery(strSQL, new[] { Param("@tableid", tableid) });
@@ -1003,7 +1003,7 @@ namespace SynoDex.DAL.Objects
                     @"      a left join tableitem b on a.id = b.id " +
                     @"       where isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
-                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @"  "+
+                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  "+
                     @" " + strDeskclass + " " +strState + " order by b.tableid,b.t,b.id  ";
 
             return this.DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@deskClass", deskClass), Param("@state", state) });
@@ -1027,7 +1027,7 @@ namespace SynoDex.DAL.Objects
                     @"      a left join tableitem b on a.id = b.id " +
                     @"       where isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
-                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TREATMENT_TABLE + @"  and a.optioncode = @tableId" +
+                    @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  and a.optioncode = @tableId" +
                     @" order by b.tableid,b.t,b.id  ";
             return this.DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@tableId", tableId) });
         }
@@ -1063,7 +1063,7 @@ namespace SynoDex.DAL.Objects
                 // Completed bills read saleitem for the sale whose id checkout stored in reserve6.
                 strSQL = " select a.id,a.pname as menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause,a.canabate,b.isalcohol from v_menu a,saleitem b,systemoption c " +
                             " where  a.id = b.menuid and b.id = c.reserve6 and c.optioncode = @tableid" +
-                            " and c.optionid = " + (int)Eoption.TREATMENT_TABLE + " " +
+                            " and c.optionid = " + (int)Eoption.TABLE + " " +
                             " and b.state <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' " +
                             " order by b.indexid ";
             }
@@ -1165,7 +1165,7 @@ namespace SynoDex.DAL.Objects
             {
                 // This is the member level's discount percentage. 100 means full price and is also
                 // the default.
-                strSQL = " select reserve1 as rebeate from member a left join systemoption b on a.level = b.optioncode where b.optionid = " + (int)Eoption.MEMBER_ARCHIVE_LEVEL + " and a.id = @memberid";
+                strSQL = " select reserve1 as rebeate from member a left join systemoption b on a.level = b.optioncode where b.optionid = " + (int)Eoption.MEMBERLEVEL + " and a.id = @memberid";
                 rebate = this.ScalarQuery(strSQL, new[] { Param("@memberid", memberid) }).ToString();
                 if (rebate == "")
                 {
@@ -1214,7 +1214,7 @@ namespace SynoDex.DAL.Objects
                     // full price. The where clause on b.optionid lets a member without a matching
                     // level return no row, and the rebate then falls back to 100 with an empty
                     // level.
-                    strSQL = " select reserve1 as rebeate,a.level from member a left join systemoption b on a.level = b.optioncode where b.optionid = " + (int)Eoption.MEMBER_ARCHIVE_LEVEL + " and a.id = @memberid";
+                    strSQL = " select reserve1 as rebeate,a.level from member a left join systemoption b on a.level = b.optioncode where b.optionid = " + (int)Eoption.MEMBERLEVEL + " and a.id = @memberid";
                     dtTmp = DtQuery(strSQL, new[] { Param("@memberid", memberid) });
                     if (dtTmp != null && dtTmp.Rows.Count > 0)
                     {
@@ -1326,7 +1326,7 @@ namespace SynoDex.DAL.Objects
                 // GetLastConsumeByTableid, GetLastSaleIdByTableId and the completed branch of
                 // GetTableMenuByTableId read it back. It joins through tableinfo, so it must run
                 // before the order row is deleted.
-                strSQL = strSQL + " update a set a.reserve6 = b.id from systemoption a,tableinfo b where a.optionid = " + (int)Eoption.TREATMENT_TABLE
+                strSQL = strSQL + " update a set a.reserve6 = b.id from systemoption a,tableinfo b where a.optionid = " + (int)Eoption.TABLE
                     + " and a.optioncode = b.tableid and b.tableid = @tableid and b.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' " + TranError;
 
                //添加销售商品
@@ -1404,7 +1404,7 @@ namespace SynoDex.DAL.Objects
             //ID, 应收, 折扣, 实收, 找零, 会员...
             string strSQL = " select a.id,total,total-total*convert(money,rebate)*0.01 as rebate,paymoney,paymoney-total as givechange,memberid " +
                             @" from sale a,systemoption b where " +
-                            @" a.tableid = b.optioncode and b.optionid = " + (int)Eoption.TREATMENT_TABLE +
+                            @" a.tableid = b.optioncode and b.optionid = " + (int)Eoption.TABLE +
                             @" and a.id = b.reserve6 and a.tableid = @tableid ";
             return this.DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -1412,9 +1412,9 @@ namespace SynoDex.DAL.Objects
         public DataTable GetLastConsumeMemberByTableid(string tableid)
         {
             string strSQL = " select a.memberid,d.optionname,d.reserve1,c.total from sale a,systemoption b,member c,systemoption d where " +
-                            @" a.tableid = b.optioncode and b.optionid = " + (int)Eoption.TREATMENT_TABLE +
+                            @" a.tableid = b.optioncode and b.optionid = " + (int)Eoption.TABLE +
                             @" and a.id = b.reserve6 and a.memberid = c.id " +
-                            @" and c.level = d.optioncode and d.optionid = " + (int)Eoption.MEMBER_ARCHIVE_LEVEL +
+                            @" and c.level = d.optioncode and d.optionid = " + (int)Eoption.MEMBERLEVEL +
                             @" and a.tableid = @tableid ";
             return this.DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -1422,7 +1422,7 @@ namespace SynoDex.DAL.Objects
         public string GetLastSaleIdByTableId(string tableid)
         {
             // This returns "" when the table has no option row.
-            string strSQL = " select reserve6 from systemoption where optioncode = @tableid and optionid = " + (int)Eoption.TREATMENT_TABLE + " ";
+            string strSQL = " select reserve6 from systemoption where optioncode = @tableid and optionid = " + (int)Eoption.TABLE + " ";
             DataTable dtTmp;
             dtTmp = DtQuery(strSQL, new[] { Param("@tableid", tableid) });
             if (dtTmp != null && dtTmp.Rows.Count > 0)
@@ -1476,7 +1476,7 @@ namespace SynoDex.DAL.Objects
         {
             string strSQL;
             strSQL = " select a.id,a.tableid,memberid,isnull(b.name,'') as membername,isnull(c.optionname,'') as level, isnull(c.reserve1,'') as rebate from tableinfo a left join member b on a.memberid = b.id " +
-                    " left join systemoption c on b.level = c.optioncode and c.optionid = " + (int)Eoption.MEMBER_ARCHIVE_LEVEL +
+                    " left join systemoption c on b.level = c.optioncode and c.optionid = " + (int)Eoption.MEMBERLEVEL +
                     "  where a.state <> '" + (int)Etableinfostate.CONSUME + "' and a.tableid = @tableid ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -1493,7 +1493,7 @@ namespace SynoDex.DAL.Objects
             strSQL = "  select a.*,b.optionname as tablename,c.optionname as periodname,d.pb_name as username " +
                     "  from tableinfo a,systemoption b,systemoption c,pb_staff d " +
                     "  where   a.tableid = b.optioncode and a.period = c.optioncode and a.waiter = d.pb_login_id " +
-                    "   and b.optionid = " + (int)Eoption.TREATMENT_TABLE + " and c.optionid = " + (int)Eoption.OPERATE_PERIOD + "  and a.id = @tableinfoId ";
+                    "   and b.optionid = " + (int)Eoption.TABLE + " and c.optionid = " + (int)Eoption.PERIOD + "  and a.id = @tableinfoId ";
             return DtQuery(strSQL, new[] { Param("@tableinfoId", tableinfoId) });
         }
         /// <summary>
@@ -1510,7 +1510,7 @@ namespace SynoDex.DAL.Objects
                             "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state,b.total from systemoption a left join  " +
                             "  (  select a.id,max(tableid) as tableid,max(datetm) as datetm, max(period) as period,isnull(sum(b.realprice*b.number),0) as total,max(a.state) as state from tableinfo a left join tableitem b  " +
                             "  on a.id = b.id and a.state <> '" + (int)Etableinfostate.CONSUME + "' where b.state not in ('" + ((int)Emenuitemstate.DELETE).ToString() + "','" + ((int)Emenuitemstate.CANCEL).ToString() + "') group by a.id ) b on a.optioncode = b.tableid " +
-                            "  where a.optionid = " + (int)Eoption.TREATMENT_TABLE + "  " +
+                            "  where a.optionid = " + (int)Eoption.TABLE + "  " +
                             "  ) a where state = '" + (int)Etableinfostate.LOCK + "' and optioncode <> @tableid order by a.reserve1,a.orderid ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -1526,7 +1526,7 @@ namespace SynoDex.DAL.Objects
             // Candidates are tables showing '9', other than the current one.
             strSQL = " select * from " +
                 "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state from systemoption a left join tableinfo b on a.optioncode = b.tableid " +
-                "  and a.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TREATMENT_TABLE + "  " +
+                "  and a.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TABLE + "  " +
                 "  ) a where state = '9' and optioncode <> @tableid order by a.reserve1,a.orderid ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -2312,7 +2312,7 @@ namespace SynoDex.DAL.Objects
         {
             string strSql = " select a.id,b.optionname,  a.intime,c.pb_name as useropen, a.outtime,d.pb_name as usercashier, a.total,a.paymoney,a.rebatemoney, a.number ,"
                             + @" isnull(e.id,'') as memberid,isnull(e.name,'') as membername,isnull(z.optionname,'') as level,a.rebate,a.total as integral "
-                            + @" from sale a left join member e on a.memberid = e.id left join systemoption z on e.level = z.optioncode and z.optionid = " + (int)Eoption.MEMBER_ARCHIVE_LEVEL
+                            + @" from sale a left join member e on a.memberid = e.id left join systemoption z on e.level = z.optioncode and z.optionid = " + (int)Eoption.MEMBERLEVEL
                             + @"  ,systemoption b,pb_staff c,pb_staff d "
                             + @" where a.tableid = b.optioncode and b.optionid  = 10 "
                             + @" and a.useridopen = c.pb_login_id "
@@ -2411,7 +2411,7 @@ namespace SynoDex.DAL.Objects
             strSQL = " select b.id,b.pname,a.number,b.unit,d.optionname,DATEdiff(mi, ensuretime,servingtime) "
                     + " from tableitem a,v_menu b,tableinfo c,systemoption d "
                     + " where a.id = c.id and   c.tableid = d.optioncode "
-                    + " and d.optionid = " + ((int)Eoption.TREATMENT_TABLE).ToString()
+                    + " and d.optionid = " + ((int)Eoption.TABLE).ToString()
                     + " and a.menuid = b.id and a.id = @id and a.indexid = " + indexid.ToString() + " and not servingtime is null ";
 
             return this.DtQuery(strSQL, new[] { Param("@id", id) });
@@ -2437,7 +2437,7 @@ namespace SynoDex.DAL.Objects
         {
             // Each OPERATE_PERIOD option holds its start and end as "HH:mm" in reserve1 and
             // reserve2.
-            DataTable dt = Factory.GetSystemOption().GetSystemOptionByOptionId((int)Eoption.OPERATE_PERIOD);
+            DataTable dt = Factory.GetSystemOption().GetSystemOptionByOptionId((int)Eoption.PERIOD);
             // Both sides are placed on the fixed day 1900-01-01, so only the time of day is
             // compared, and seconds are dropped. Example: 12:30:45 compares as 12:30:00 and falls
             // in a period from 11:00 to 14:00.
