@@ -5,7 +5,6 @@ using Xunit;
 
 namespace ECookBook.Tests
 {
-    [Collection("LibDal")]
     public class DirectPrintTests
     {
         private readonly IBusiness business = new DirectPrint();
