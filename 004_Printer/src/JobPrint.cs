@@ -128,6 +128,30 @@ namespace Printer
             Monitor.Exit(thrad);
         }
 
+        /// <summary>
+        /// Returns once every printer queue is empty and no worker is inside a job; failed jobs
+        /// stay on the retry list.
+        /// </summary>
+        public void WaitUntilSent()
+        {
+            bool busy = true;
+            while (busy)
+            {
+                busy = false;
+                foreach (DictionaryEntry entry in hbPrintIdentity)
+                {
+                    lock (entry.Key)
+                    {
+                        busy |= ((Queue)hbQueue[entry.Value]).Count > 0;
+                    }
+                }
+                if (busy)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
         private Thread errorThread;
         public void RunErrorRetryThread()
         {
