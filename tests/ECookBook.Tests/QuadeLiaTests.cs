@@ -1,0 +1,108 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using QuadeLia;
+using Xunit;
+
+namespace ECookBook.Tests
+{
+    public class QuadeLiaTests
+    {
+        [Fact]
+        public void SaveAsBitmapWritesThePaintedControlAtItsSize()
+        {
+            Color color = Color.FromArgb(255, 200, 30, 60);
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            try
+            {
+                using (Panel panel = new Panel())
+                {
+                    panel.Size = new Size(40, 30);
+                    panel.Paint += (sender, e) => Utils.DrawColor(e.Graphics, color, panel.ClientRectangle);
+
+                    Assert.True(Utils.SaveAsBitmap(panel, fileName));
+                }
+
+                using (Bitmap saved = new Bitmap(fileName))
+                {
+                    Assert.Equal(40, saved.Width);
+                    Assert.Equal(30, saved.Height);
+                    Assert.Equal(color.ToArgb(), saved.GetPixel(20, 15).ToArgb());
+                }
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void SaveAsBitmapReturnsFalseWhenTheDirectoryIsMissing()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "control.png");
+            using (Panel panel = new Panel())
+            {
+                panel.Size = new Size(40, 30);
+
+                Assert.False(Utils.SaveAsBitmap(panel, fileName));
+            }
+        }
+
+        [Fact]
+        public void IsSubdirectoryIgnoresCaseAndRejectsAnotherTree()
+        {
+            Assert.True(Utils.IsSubdirectory("E:/Work/conf/a.xml", "e:/work"));
+            Assert.False(Utils.IsSubdirectory("E:/other/a.xml", "E:/work"));
+        }
+
+        [Fact]
+        public void GetRelativeDirectoryDropsTheBaseAndOneSeparator()
+        {
+            Assert.Equal("conf/a.xml", Utils.GetRelativeDirectory("E:/work/conf/a.xml", "E:/work"));
+        }
+
+        [Fact]
+        public void GetRelativeDirectoryThrowsForAPathOutsideTheBase()
+        {
+            Assert.Throws<Exception>(() => Utils.GetRelativeDirectory("E:/other/a.xml", "E:/work"));
+        }
+
+        [Fact]
+        public void GetParentDirectoryCutsAtTheLastSeparatorAndKeepsAPathWithoutOne()
+        {
+            Assert.Equal("conf/schemas", Utils.GetParentDirectory("conf/schemas/foobar.xml"));
+            Assert.Equal("foobar.xml", Utils.GetParentDirectory("foobar.xml"));
+        }
+
+        [Fact]
+        public void GetOnlyChildElementsByTagNameSkipsGrandchildren()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<root><item id='1'/><group><item id='nested'/></group><other/><item id='2'/></root>");
+
+            XmlElement[] items = Utils.GetOnlyChildElementsByTagName(doc.DocumentElement, "item");
+
+            Assert.Equal(new[] { "1", "2" }, Array.ConvertAll(items, el => el.GetAttribute("id")));
+        }
+
+        [Theory]
+        [InlineData(null, "ID can not be empty")]
+        [InlineData("   ", "ID can not be empty")]
+        [InlineData("1abc", "ID contains invalid leading character")]
+        [InlineData("___", "Leading character must be a letter or '_'")]
+        [InlineData("ab-c", "ID contains invalid character -")]
+        public void CheckValidIDRejectsEachKindOfBadID(string id, string message)
+        {
+            Exception e = Assert.Throws<Exception>(() => Utils.CheckValidID(id));
+            Assert.Equal(message, e.Message);
+        }
+
+        [Fact]
+        public void CheckValidIDAcceptsLettersDigitsAndUnderscoresAroundSpaces()
+        {
+            Utils.CheckValidID(" _order_2 ");
+        }
+    }
+}
