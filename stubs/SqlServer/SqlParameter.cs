@@ -46,34 +46,12 @@ namespace System.Data.SqlClient
 				switch (sqlDbType.Value)
 				{
 					case SqlDbType.VarChar:
-					case SqlDbType.NVarChar:
-					case SqlDbType.Char:
-					case SqlDbType.NChar:
-					case SqlDbType.Text:
-					case SqlDbType.NText:
 						return value as string ?? Convert.ToString(value, CultureInfo.CurrentCulture);
 					case SqlDbType.Int:
 						return Convert.ToInt32(value, CultureInfo.CurrentCulture);
-					case SqlDbType.BigInt:
-						return Convert.ToInt64(value, CultureInfo.CurrentCulture);
-					case SqlDbType.SmallInt:
-						return Convert.ToInt16(value, CultureInfo.CurrentCulture);
-					case SqlDbType.TinyInt:
-						return Convert.ToByte(value, CultureInfo.CurrentCulture);
-					case SqlDbType.Bit:
-						return Convert.ToBoolean(value, CultureInfo.CurrentCulture);
 					case SqlDbType.Money:
-					case SqlDbType.SmallMoney:
-					case SqlDbType.Decimal:
 						return Convert.ToDecimal(value, CultureInfo.CurrentCulture);
-					case SqlDbType.Float:
-						return Convert.ToDouble(value, CultureInfo.CurrentCulture);
-					case SqlDbType.Real:
-						return Convert.ToSingle(value, CultureInfo.CurrentCulture);
 					case SqlDbType.DateTime:
-					case SqlDbType.SmallDateTime:
-					case SqlDbType.Date:
-					case SqlDbType.DateTime2:
 						return Convert.ToDateTime(value, CultureInfo.CurrentCulture);
 					default:
 						return value;
