@@ -227,6 +227,7 @@ namespace QuadeLia
 				throw new Exception("Leading character must be a letter or '_'");
 			}
 			
+			i = 0;
 			while (i < value.Length)
 			{
 				if (value[i] != '_' && ! Char.IsLetterOrDigit(value[i]))

@@ -93,6 +93,7 @@ namespace ECookBook.Tests
         [InlineData("1abc", "ID contains invalid leading character")]
         [InlineData("___", "Leading character must be a letter or '_'")]
         [InlineData("ab-c", "ID contains invalid character -")]
+        [InlineData("_-a", "ID contains invalid character -")]
         public void CheckValidIDRejectsEachKindOfBadID(string id, string message)
         {
             Exception e = Assert.Throws<Exception>(() => Utils.CheckValidID(id));
