@@ -51,7 +51,7 @@ namespace Printer.Printer
                 {
                     tempLen += 1;
                 }
-                hasChinese = tempLen;
+                hasChinese = (int)s[i] == 63 ? 2 : 1;
                 try
                 {
                     tempString += inputString.Substring(i, 1);
@@ -66,9 +66,9 @@ namespace Printer.Printer
             {
                 if (addPoint)
                 {
-                    // When text was cut, the last kept character is replaced by "." if the counted
-                    // width is 1, otherwise by "..". Example: "abcdef" with len 4 keeps "abcd" and
-                    // returns "abc..".
+                    // When text was cut, the last kept character is replaced by "." if its width
+                    // is 1, otherwise by "..", so the width stays the same. Example: "abcdef" with
+                    // len 4 keeps "abcd" and returns "abc.".
                     tempString = tempString.Substring(0, tempString.Length - 1) + (hasChinese == 1 ? "." : "..");
                 }
             }
