@@ -230,10 +230,11 @@ namespace Printer.Printer
         /// <returns></returns>
         public override bool PrintCodebar(CookBar cookbar)
         {
-            // Unlike the bill methods, this neither connects nor disconnects. It relies on the
-            // connection already being open.
+            // Unlike the bill methods, this does not disconnect. It connects first, since a bill,
+            // pre-bill or slip closes the connection when it is done.
             try
             {
+                ConntectPrinter();
                 //To check the connection
                 var f = clientSocket.LingerState.Enabled == false;
                 //设置条码显示位置
