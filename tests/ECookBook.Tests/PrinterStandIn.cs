@@ -17,11 +17,12 @@ namespace ECookBook.Tests
         private readonly string file = Path.GetTempFileName();
         public readonly int Port;
 
-        public PrinterStandIn()
+        /// <param name="port">The port to listen on; 0 takes a free one.</param>
+        public PrinterStandIn(int port = 0)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            Port = port != 0 ? port : ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             process = Process.Start(new ProcessStartInfo("bash", Path.Combine(SynodexDatabase.RepositoryRoot, "stubs/Printer/listen.sh") + " " + Port + " " + file) { UseShellExecute = false });
             for (int i = 0; i < 100 && !Listening(); i++)
