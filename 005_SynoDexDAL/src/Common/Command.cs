@@ -14,7 +14,7 @@ namespace SynoDex.DAL.Common
             if (indexId == "-1")
             {
                 DataTable menu = Factory.GetMenu().GetMenuById(menuid);
-                if (menu != null)
+                if (menu != null && menu.Rows.Count > 0)
                 {
                     if (subscribeId == "-1")
                     {
