@@ -72,9 +72,9 @@ namespace SynoDex.DAL.Objects
 								@" tm = @tm, tableid = @tableid, deposit = @deposit, memo = @memo"+
 								@",  number = @number,  subscribetype = @subscribetype  where id = "+id.ToString()+@" "+TranError;
 
-				// Keeps the linked table record, found through saleid, in step with the booking.
-				// phone, deposit and tm are not copied there.
-				strSql += @" update a set a.clientname = @name,a.number = @number,a.memo = @memo,a.tableid = @tableid,period = @period "+
+				// Keeps the linked table record, found through saleid, in step with the booking,
+				// its datetm taken from the new tm. phone and deposit are not copied there.
+				strSql += @" update a set a.clientname = @name,a.number = @number,a.memo = @memo,a.tableid = @tableid,period = @period,a.datetm = convert(varchar(8),b.tm,112) "+
 						  @" from tableinfo a,subscribe b where b.saleid = a.id  and b.id = "+id.ToString()+@" "+TranError;
 
 				strSql = TranBegin + strSql + TranEnd;
@@ -156,8 +156,8 @@ namespace SynoDex.DAL.Objects
 		/// </summary>
 		public bool CancelSubscibe(long id)
 		{
-			// Only the state changes; the linked table record stays in place.
-			return UpdateSubscibeState(id,"0");
+			// The linked table record goes as in DeleteSubscibe, so the table is no longer held.
+			return Factory.GetTable().DeleteTableinfo(GetTableinfoIdBySubscribeId(id.ToString())) && UpdateSubscibeState(id,"0");
 		}
 
 		public bool ArrivalSubscribe(long id)
