@@ -13,9 +13,9 @@ namespace SynoDex.DAL.Objects
 
 		#region 获得收付详情
 		/// <summary>
-		/// Lines read "name:cash", or "name:cash*rate" when the rate is not 1. Both are rounded to
-		/// whole numbers, and a total line comes last. For example, 100 at rate 6.8 prints "100*7"
-		/// but adds 680. A bill with no payments gives only "合计:0".
+		/// Lines read "name:cash", or "name:cash*rate" when the rate is not 1. Cash is rounded to
+		/// whole numbers, and a total line comes last. For example, 100 at rate 6.8 prints "100*6.8"
+		/// and adds 680. A bill with no payments gives only "合计:0".
 		/// </summary>
 		public System.Collections.ArrayList GetPayDetail(string saleid)
 		{
@@ -32,7 +32,7 @@ namespace SynoDex.DAL.Objects
 				
 				if(rate != 1)
 				{
-					plist.Add((dr["optionname"].ToString()+":"+cash.ToString("0")+"*"+rate.ToString("0")));
+					plist.Add((dr["optionname"].ToString()+":"+cash.ToString("0")+"*"+rate.ToString()));
 				}
 				else
 				{
