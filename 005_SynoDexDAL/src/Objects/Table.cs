@@ -1166,7 +1166,7 @@ namespace SynoDex.DAL.Objects
                 // This is the member level's discount percentage. 100 means full price and is also
                 // the default.
                 strSQL = " select reserve1 as rebeate from member a left join systemoption b on a.level = b.optioncode where b.optionid = " + (int)Eoption.MEMBERLEVEL + " and a.id = @memberid";
-                rebate = this.ScalarQuery(strSQL, new[] { Param("@memberid", memberid) }).ToString();
+                rebate = Convert.ToString(this.ScalarQuery(strSQL, new[] { Param("@memberid", memberid) }));
                 if (rebate == "")
                 {
                     rebate = "100";
@@ -1397,12 +1397,12 @@ namespace SynoDex.DAL.Objects
         /// <summary>
         /// This reads the sale whose id checkout stored in reserve6, that is, the table's latest
         /// checkout. The rebate column is total*(1 - rebate/100), so 200 at 85 gives 30. givechange
-        /// is paymoney - total.
+        /// is paymoney less what was due, total - rebatemoney.
         /// </summary>
         public DataTable GetLastConsumeByTableid(string tableid)
         {
             //ID, 应收, 折扣, 实收, 找零, 会员...
-            string strSQL = " select a.id,total,total-total*convert(money,rebate)*0.01 as rebate,paymoney,paymoney-total as givechange,memberid " +
+            string strSQL = " select a.id,total,total-total*convert(money,rebate)*0.01 as rebate,paymoney,paymoney-(total-rebatemoney) as givechange,memberid " +
                             @" from sale a,systemoption b where " +
                             @" a.tableid = b.optioncode and b.optionid = " + (int)Eoption.TABLE +
                             @" and a.id = b.reserve6 and a.tableid = @tableid ";
@@ -1526,7 +1526,7 @@ namespace SynoDex.DAL.Objects
             // Candidates are tables showing '9', other than the current one.
             strSQL = " select * from " +
                 "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state from systemoption a left join tableinfo b on a.optioncode = b.tableid " +
-                "  and a.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TABLE + "  " +
+                "  and b.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TABLE + "  " +
                 "  ) a where state = '9' and optioncode <> @tableid order by a.reserve1,a.orderid ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
@@ -2173,7 +2173,7 @@ namespace SynoDex.DAL.Objects
                     {
                         // Each dish is added with quantity 1 at menu price, as both original and
                         // real price.
-                        this.AddItem(tableid, menuid, double.Parse(dtTmp.Rows[0]["price"].ToString()), double.Parse(dtTmp.Rows[0]["price"].ToString()), 1, ((int)Emenuitemstate.NEW).ToString());
+                        this.AddItem(tableid, menuid, double.Parse(dtTmp.Rows[0]["price"].ToString()), double.Parse(dtTmp.Rows[0]["price"].ToString()), 1, ((int)Emenuitemstate.NEW).ToString(), "0");
                     }
                 }
                 return "1";
@@ -2213,7 +2213,7 @@ namespace SynoDex.DAL.Objects
                     dtTmp = Factory.GetMenu().GetMenuById(short.Parse(menuid));
                     if (dtTmp != null && dtTmp.Rows.Count > 0)
                     {
-                        this.AddItemByTableinfoId(id, menuid, double.Parse(dtTmp.Rows[0]["price"].ToString()), double.Parse(dtTmp.Rows[0]["price"].ToString()), 1, ((int)Emenuitemstate.NEW).ToString());
+                        this.AddItemByTableinfoId(id, menuid, double.Parse(dtTmp.Rows[0]["price"].ToString()), double.Parse(dtTmp.Rows[0]["price"].ToString()), 1, ((int)Emenuitemstate.NEW).ToString(), "0");
                     }
                 }
                 return "1";
@@ -2322,7 +2322,7 @@ namespace SynoDex.DAL.Objects
         }
         public DataTable GetSaleItemById(string id)
         {
-            string strSql = " select b.menuid,c.pname,c.unit,b.number,b.originalprice,b.realprice, b.originalprice*b.realprice as je,b.largess,b.state "
+            string strSql = " select b.menuid,c.pname,c.unit,b.number,b.originalprice,b.realprice, b.realprice*b.number as je,b.largess,b.state "
                             + " from sale a,saleitem b,v_menu c where a.id = b.id and b.menuid = c.id and a.id = @id  order by b.indexid  ";
             return DtQuery(strSql, new[] { Param("@id", id) });
         }
