@@ -14,7 +14,7 @@ namespace SynoDex.DAL.Common
             if (indexId == "-1")
             {
                 DataTable menu = Factory.GetMenu().GetMenuById(menuid);
-                if (menu != null)
+                if (menu != null && menu.Rows.Count > 0)
                 {
                     if (subscribeId == "-1")
                     {
@@ -153,8 +153,7 @@ namespace SynoDex.DAL.Common
             // the catch as well.
             try
             {
-                Factory.GetTable().UpdateTableItemStateAllReadyPrint(tableid,out dtEnsure);
-                return 1;
+                return Factory.GetTable().UpdateTableItemStateAllReadyPrint(tableid,out dtEnsure) ? 1 : -1007;
             }
             catch (Exception)
             {
@@ -170,8 +169,7 @@ namespace SynoDex.DAL.Common
         {
             try
             {
-                Factory.GetTable().UpdateTableItemStateSingleReadyPrint(tableid, indexId, out dtEnsure);
-                return 1;
+                return Factory.GetTable().UpdateTableItemStateSingleReadyPrint(tableid, indexId, out dtEnsure) ? 1 : -1007;
             }
             catch (Exception)
             {

@@ -769,9 +769,9 @@ namespace SynoDex.DAL.Objects
                     }
                     else
                     {
-                        // A partial cancel passes the negated amount as a delta. Example: 3
-                        // ordered, 1 cancelled gives "-1" and leaves 2.
-                        result = Factory.GetTable().ChangeNumber(tableid, indexId.ToString(), menuid, (double.Parse(number) * (-1)).ToString()) ? "1" : "0";
+                        // A partial cancel sets the quantity that remains, as ChangeNumber
+                        // refuses UP and DOWN lines. Example: 3 ordered, 1 cancelled leaves 2.
+                        result = Factory.GetTable().ModifyNumber(tableid, indexId.ToString(), (double.Parse(dtTableItem.Rows[0]["number"].ToString()) - double.Parse(number)).ToString());
                     }
                 }
                 else if (menuitemstate == ((int)Emenuitemstate.NEW).ToString())
