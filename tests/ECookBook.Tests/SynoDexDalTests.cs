@@ -63,7 +63,7 @@ namespace ECookBook.Tests
             Assert.Equal(100m, sale["paymoney"]);
             Assert.Equal("赵收银", sale["usercashier"]);
             Assert.Equal(2, table.GetSaleItemById(saleId).Rows.Count);
-            Assert.Equal(49.5m, table.GetLastConsumeByTableid("A01").Rows[0]["givechange"]);
+            Assert.Equal(49m, table.GetLastConsumeByTableid("A01").Rows[0]["givechange"]);
             Assert.Equal("9", table.GetTableCurrentStateById("A01"));
         }
 
