@@ -309,6 +309,7 @@ namespace SynoDex.DAL.Objects
                     row[1] = singleResult.Rows[0][1];
                     row[2] = singleResult.Rows[0][2];
                     row[3] = singleResult.Rows[0][3];
+                    row[4] = singleResult.Rows[0][4];
                     rtnList.Rows.Add(row);
                 }
             }
