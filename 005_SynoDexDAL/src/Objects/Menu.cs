@@ -413,7 +413,7 @@ namespace SynoDex.DAL.Objects
                 {
                     string number = "12";
                     sql = " select setting from setting where identifier = 'SaleTopNumber' ";
-                    number =ScalarQuery(sql, new SqlParameter[] { }).ToString();
+                    number =(ScalarQuery(sql, new SqlParameter[] { }) ?? number).ToString();
                     sql = " select top "+number+" a.id,a.menuname,a.unit,a.price from " 
                         +"  menu a where state = '1' order by consumecount desc ";
                 }
