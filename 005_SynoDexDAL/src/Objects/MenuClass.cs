@@ -120,7 +120,7 @@ namespace SynoDex.DAL.Objects
                 int otherId = -1;
                 int curOrderId = -1;
                 int otherOrderId = -1;
-                if (direction == -1)//下移
+                if (direction == 1)//上移
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
@@ -134,7 +134,7 @@ namespace SynoDex.DAL.Objects
                         otherOrderId = int.Parse(dt.Rows[i][5].ToString());
                     }
                 }
-                else if (direction == 1)
+                else if (direction == -1)//下移
                 {
                     for (int i = dt.Rows.Count - 1; i >= 0; i--)
                     {
@@ -148,6 +148,7 @@ namespace SynoDex.DAL.Objects
                         otherOrderId = int.Parse(dt.Rows[i][5].ToString());
                     }
                 }
+                if (otherId == -1) return true;//已在首位或末位
                 string sql = " update menuclass set orderid = " + otherOrderId + " where id = " + curId + "  update menuclass set orderid = " + curOrderId + " where id = " + otherId + " ";
                 ExecNonQuery(sql, new SqlParameter[] { });
                 return true;
@@ -175,7 +176,7 @@ namespace SynoDex.DAL.Objects
                 int otherId = -1;
                 int curOrderId = -1;
                 int otherOrderId = -1;
-                if (direction == -1)//下移
+                if (direction == 1)//上移
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
@@ -189,7 +190,7 @@ namespace SynoDex.DAL.Objects
                         otherOrderId = int.Parse(dt.Rows[i][5].ToString());
                     }
                 }
-                else if (direction == 1)
+                else if (direction == -1)//下移
                 {
                     for (int i = dt.Rows.Count - 1; i >= 0; i--)
                     {
@@ -203,6 +204,7 @@ namespace SynoDex.DAL.Objects
                         otherOrderId = int.Parse(dt.Rows[i][5].ToString());
                     }
                 }
+                if (otherId == -1) return true;//已在首位或末位
                 string sql = " update product set orderid = " + otherOrderId + " where id = " + curId + "  update product set orderid = " + curOrderId + " where id = " + otherId + " ";
                 ExecNonQuery(sql, new SqlParameter[] { });
                 return true;
