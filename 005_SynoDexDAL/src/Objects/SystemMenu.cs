@@ -27,7 +27,7 @@ namespace SynoDex.DAL.Objects
         public DataTable GetSystemMenuForLevel(string parent)
         {
             string sql = " select a.menuid,max(a.menuname) as menuname,max(a.menutype) as menutype,max(a.address) as address, "
-                       +" max(a.icon) as icon,max(a.target) as target,count(*) as child from systemmenu a left join systemmenu b on " 
+                       +" max(a.icon) as icon,max(a.target) as target,count(b.menuid) as child from systemmenu a left join systemmenu b on " 
                        +" a.menuid = substring(b.menuid,1,len(a.menuid)) and len(b.menuid) = " + (parent.Length + 4).ToString()
                        +" where a.state = '1' and len(a.menuid) = " + (parent.Length + 2).ToString()
                        +" and a.menuid like @parent + '%' group by a.menuid order by max(a.orderid),a.menuid,len(a.menuid) ";
