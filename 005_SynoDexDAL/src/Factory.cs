@@ -272,14 +272,16 @@ namespace SynoDex.DAL
 
 		/// 公用属性，单据自动类部分
 		private static BillAuto billAuto;
+		private static string billAutoType;
 		/// <summary>
 		/// 获取单据自动类
 		/// </summary>
 		public static BillAuto GetBillAuto(string billType)
 		{
-			if (billAuto ==null)
+			if (billAuto ==null || billAutoType != billType)
 			{
 				billAuto = new BillAuto(billType);
+				billAutoType = billType;
 			}
 			return billAuto;
 		}
