@@ -846,7 +846,7 @@ namespace SynoDex.DAL.Objects
 						{
 							continue;
 						}
-						if(hb.ContainsKey(_fieldName)||_inputType=="6"||_inputType=="A"||_inputType=="3")
+						if(hb.ContainsKey(_fieldName)||row["AutoProcedureName"].ToString()!=""||_valueType == "0"||_valueType == "1" || _valueType == "2"  || _valueType == "8")
 						{
 							strFieldInsert=strFieldInsert+(strFieldInsert!=""?",":"")+_fieldName;
 						}
@@ -1010,6 +1010,10 @@ namespace SynoDex.DAL.Objects
 							strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+hiddenParmName;
 							valueParms.Add(new SqlParameter(hiddenParmName,hb[rowHidden["fieldname"].ToString()].ToString()));
 						}
+					}
+					else
+					{
+						strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+(rowHidden["valueType"].ToString()=="1"?"0":"''");
 					}
 
 				}
@@ -1631,7 +1635,7 @@ namespace SynoDex.DAL.Objects
 			strSql = " select isnull(max(orderid),0) from "+this._tableName+" where state = '1' "+whereStr+gendWhere+customerWhere;
 
 			string orderid=this.ScalarQuery(strSql,BuildFieldParms(hb)).ToString();
-			strSql=" select max(id) from "+this._tableName+" where orderid "+(id!=-1?" < ":"=")+" "+orderid+" and state = '1' "+gendWhere+customerWhere;
+			strSql=" select top 1 id from "+this._tableName+" where orderid "+(id!=-1?" < ":"=")+" "+orderid+" and state = '1' "+gendWhere+customerWhere+" order by orderid desc,id desc ";
 
 			DataTable dt=this.DtQuery(strSql,BuildFieldParms(hb));
 			if(dt!=null && dt.Rows.Count>0  && dt.Rows[0][0]!=DBNull.Value)
@@ -1666,7 +1670,7 @@ namespace SynoDex.DAL.Objects
 			}
 			strSql = " select isnull(min(orderid),0) from "+this._tableName+" where state = '1' "+whereStr+gendWhere+customerWhere;
 			string orderid=this.ScalarQuery(strSql,BuildFieldParms(hb)).ToString();
-			strSql=" select min(id) from "+this._tableName+" where orderid "+(id!=-1?" > ":"=")+" "+orderid+" and state = '1' "+gendWhere+customerWhere;
+			strSql=" select top 1 id from "+this._tableName+" where orderid "+(id!=-1?" > ":"=")+" "+orderid+" and state = '1' "+gendWhere+customerWhere+" order by orderid,id ";
 
 			DataTable dt=this.DtQuery(strSql,BuildFieldParms(hb));
 			if(dt!=null && dt.Rows.Count>0  && dt.Rows[0][0]!=DBNull.Value)
@@ -1704,8 +1708,8 @@ namespace SynoDex.DAL.Objects
 						" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) ";
 
 			string orderid=this.ScalarQuery(strSql,BuildFieldParms(hb)).ToString();
-			strSql=" select max(id) from "+this._tableName+" where orderid "+(id!=-1?" < ":"=")+" "+orderid+" and state = '1' and "+parentField+" in ( "+
-						" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) ";
+			strSql=" select top 1 id from "+this._tableName+" where orderid "+(id!=-1?" < ":"=")+" "+orderid+" and state = '1' and "+parentField+" in ( "+
+						" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) order by orderid desc,id desc ";
 
 			DataTable dt=this.DtQuery(strSql,BuildFieldParms(hb));
 			if(dt!=null && dt.Rows.Count>0  && dt.Rows[0][0]!=DBNull.Value)
@@ -1741,8 +1745,8 @@ namespace SynoDex.DAL.Objects
 			strSql = " select isnull(min(orderid),0) from "+this._tableName+" where state = '1' "+whereStr+" and "+parentField+" in ( "+
 						" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) ";
 			string orderid=this.ScalarQuery(strSql,BuildFieldParms(hb)).ToString();
-			strSql=" select min(id) from "+this._tableName+" where orderid "+(id!=-1?" > ":"=")+" "+orderid+" and state = '1' and "+parentField+" in ( "+
-				" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) ";
+			strSql=" select top 1 id from "+this._tableName+" where orderid "+(id!=-1?" > ":"=")+" "+orderid+" and state = '1' and "+parentField+" in ( "+
+				" select "+parentField+" from "+this._tableName+" where 1=1 "+whereStr+gendWhere+customerWhere+" ) order by orderid,id ";
 			DataTable dt=this.DtQuery(strSql,BuildFieldParms(hb));
 			if(dt!=null && dt.Rows.Count>0  && dt.Rows[0][0]!=DBNull.Value)
 			{
