@@ -105,5 +105,15 @@ namespace ECookBook.Tests
         {
             Utils.CheckValidID(" _order_2 ");
         }
+
+        [Fact]
+        public void ColourTextRoundTripsAsARGBAndReadsRGBAtFullAlpha()
+        {
+            Color colour = Color.FromArgb(128, 255, 10, 0);
+            Assert.Equal("128,255,10,0", Utils.Color2String(colour));
+            Assert.Equal(colour.ToArgb(), Utils.String2Color(Utils.Color2String(colour)).ToArgb());
+            Assert.Equal(Color.FromArgb(255, 1, 2, 3).ToArgb(), Utils.String2Color("1,2,3").ToArgb());
+            Assert.Equal("Invalid color format!", Assert.Throws<Exception>(() => Utils.String2Color("1,2")).Message);
+        }
     }
 }
