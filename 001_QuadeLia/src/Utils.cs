@@ -53,8 +53,9 @@ namespace QuadeLia
 		// A relative path: baseUri + sep + parameter = uri
 		public static bool IsSubdirectory(string uri, string baseUri)
 		{
-			// Case-insensitive prefix test on the raw strings.
-			return uri.ToUpper().StartsWith(baseUri.ToUpper());
+			// Case-insensitive prefix test; the base must end the path, end with a separator or be followed by one.
+			string rest = uri.ToUpper().StartsWith(baseUri.ToUpper()) ? uri.Substring(baseUri.Length) : null;
+			return rest != null && (rest == "" || "/\\".IndexOf(rest[0]) >= 0 || baseUri.EndsWith("/") || baseUri.EndsWith("\\"));
 		}
 
 
@@ -264,7 +265,7 @@ namespace QuadeLia
 					{
 						b = lightGray;
 					}
-					g.FillRectangle(b, x, y, squareSize, squareSize);
+					g.FillRectangle(b, bounds.X + x, bounds.Y + y, Math.Min(squareSize, bounds.Width - x), Math.Min(squareSize, bounds.Height - y));
 					
 					colorA = ! colorA;
 					y += squareSize;

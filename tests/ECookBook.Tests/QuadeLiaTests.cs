@@ -55,6 +55,30 @@ namespace ECookBook.Tests
         {
             Assert.True(Utils.IsSubdirectory("E:/Work/conf/a.xml", "e:/work"));
             Assert.False(Utils.IsSubdirectory("E:/other/a.xml", "E:/work"));
+            Assert.False(Utils.IsSubdirectory("/srv/conference/a.xml", "/srv/conf"));
+            Assert.True(Utils.IsSubdirectory(@"E:\work\conf", @"E:\work"));
+            Assert.True(Utils.IsSubdirectory("E:/work/conf", "E:/work/"));
+        }
+
+        [Fact]
+        public void DrawTransparencePaintsOnlyInsideBoundsOffTheOrigin()
+        {
+            using (Bitmap bitmap = new Bitmap(120, 80))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.Red);
+                    Utils.DrawTransparence(g, new Rectangle(50, 10, 50, 60));
+                }
+
+                int red = Color.Red.ToArgb();
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 10).ToArgb());
+                Assert.NotEqual(red, bitmap.GetPixel(99, 69).ToArgb());
+                foreach (Point outside in new[] { new Point(49, 20), new Point(100, 20), new Point(60, 9), new Point(60, 70) })
+                {
+                    Assert.Equal(red, bitmap.GetPixel(outside.X, outside.Y).ToArgb());
+                }
+            }
         }
 
         [Fact]
