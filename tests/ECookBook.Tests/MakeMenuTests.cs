@@ -14,6 +14,7 @@ namespace ECookBook.Tests
     {
         // Meat dishes (a main stuff in class 3): 1, 3, 9-12 at 30, 25, 40, 60, 80, 100; the others are cole:
         // 2, 6, 7, 8 at 12, 8, 20, 30 and 13 (a soup with no stuff) at 12. Member m1 ate dish 1 twice and dish 2 once.
+        // Order T1 holds dishes 1 and 2, a drink, a removed dish 11 and a cancelled dish 12.
         const string Rows = @"
 insert into menu(id,menuname,unit,price,orderid,state,taste,printto,container,staple) values (6,'素a','份',8,6,'1','T2','1','C1','0'),
  (7,'素b','份',20,7,'1','T2','1','C1','0'),(8,'素c','份',30,8,'1','T2','1','C1','0'),(9,'荤a','份',40,9,'1','T1','1','C1','0'),
@@ -30,7 +31,8 @@ insert into saleitem(id,indexid,menuid,number) values ('S1',1,'1',1),('S1',2,'2'
  ('S4',1,'1',1),('S4',2,'6',1),('S4',3,'4',1);
 insert into health(id,type,healthvalue) values (1,'0',3),(2,'1',2),(3,'0',4);
 insert into healthitem(healthid,flagid,stuffid) values (1,1,'P01'),(1,2,'P02'),(2,1,'P01'),(2,2,'P03'),(3,1,'P02'),(3,3,'P03');
-insert into tableitem(id,indexid,menuid,number,state) values ('T1',1,'1',1,'1'),('T1',2,'2',1,'1');
+insert into tableitem(id,indexid,menuid,number,state,isalcohol) values ('T1',1,'1',1,'1','0'),('T1',2,'2',1,'1','0'),('T1',3,'D01',1,'1','1'),
+ ('T1',4,'11',1,'4','0'),('T1',5,'12',1,'0','0');
 ";
 
         public MakeMenuTests()

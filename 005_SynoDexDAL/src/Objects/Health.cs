@@ -92,8 +92,8 @@ namespace SynoDex.DAL.Objects
         /// </summary>        
         public int GetMenuBillGradeByTableInfoId(int baseGrade, string tableinfoId)
         {
-            string cmd = " select menuid from tableitem where id = @id ";
-            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId) });
+            string cmd = " select menuid from tableitem where id = @id and isalcohol <> @isalcohol and state not in (@delete,@cancel) ";
+            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId), new SqlParameter("@isalcohol", "1"), new SqlParameter("@delete", ((int)Emenuitemstate.DELETE).ToString()), new SqlParameter("@cancel", ((int)Emenuitemstate.CANCEL).ToString()) });
             if (dt.Rows.Count > 0)
             {
                 short[] ids = new short[dt.Rows.Count];
@@ -116,8 +116,8 @@ namespace SynoDex.DAL.Objects
         /// </summary>
         public DataTable GetHealthMenuDetailByTableInfoId(string tableinfoId)
         {
-            string cmd = " select menuid from tableitem where id = @id ";
-            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId) });
+            string cmd = " select menuid from tableitem where id = @id and isalcohol <> @isalcohol and state not in (@delete,@cancel) ";
+            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId), new SqlParameter("@isalcohol", "1"), new SqlParameter("@delete", ((int)Emenuitemstate.DELETE).ToString()), new SqlParameter("@cancel", ((int)Emenuitemstate.CANCEL).ToString()) });
             if (dt.Rows.Count > 0)
             {
                 short[] ids = new short[dt.Rows.Count];
@@ -208,8 +208,8 @@ namespace SynoDex.DAL.Objects
         /// </summary>
         public DataTable GetHealthByTableInfoId(string tableinfoId)
         {
-            string cmd = " select menuid from tableitem where id = @id ";
-            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId) });
+            string cmd = " select menuid from tableitem where id = @id and isalcohol <> @isalcohol and state not in (@delete,@cancel) ";
+            DataTable dt = this.DtQuery(cmd, new SqlParameter[] { new SqlParameter("@id", tableinfoId), new SqlParameter("@isalcohol", "1"), new SqlParameter("@delete", ((int)Emenuitemstate.DELETE).ToString()), new SqlParameter("@cancel", ((int)Emenuitemstate.CANCEL).ToString()) });
             if (dt.Rows.Count > 0)
             {
                 short[] ids = new short[dt.Rows.Count];
