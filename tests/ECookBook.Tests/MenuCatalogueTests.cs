@@ -32,7 +32,7 @@ insert into systemoption(optionid,optioncode,optionname,orderid,reserve1,reserve
  (11,'O2','免葱',2,null,null,'1'),(14,'M01','收银机',1,'POS-100','1','1'),(19,'P2','2人',1,'2','3','1'),(19,'P4','4人',2,'4','5','1'),(1,'T3','停用',3,'2',null,'0');
 insert into classdevice(classid,state,orderid) values (1,'1',2),(2,'1',1),(10002,'1',3);
 insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户','1','user.aspx','','main','1',1),('0102','角色','1','role.aspx','','main','1',2),
- ('02','报表','0','','','','1',2),('0201','日报','1','day.aspx','','main','1',1);
+ ('02','报表','0','','','','1',2),('0201','日报','1','day.aspx','','main','1',1),('0202','月报','1','month.aspx','','main','0',2);
 ";
 
         public MenuCatalogueTests()

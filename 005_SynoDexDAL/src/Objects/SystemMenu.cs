@@ -16,8 +16,8 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public DataTable GetSystemMenu()
         {
-            string sql = " select a.menuid,max(a.menuname) as menuname,max(a.menutype) as menutype,max(a.address) as address,max(a.icon) as icon,max(a.target) as target,count(*)-1 as child from systemmenu a left join systemmenu b on a.menuid = substring(b.menuid,1,len(a.menuid))  where a.state = '1' group by a.menuid order by a.menuid,len(a.menuid),max(a.orderid) ";
-            return DtQuery(sql, new SqlParameter[] { });
+            string sql = " select a.menuid,max(a.menuname) as menuname,max(a.menutype) as menutype,max(a.address) as address,max(a.icon) as icon,max(a.target) as target,count(*)-1 as child from systemmenu a left join systemmenu b on a.menuid = substring(b.menuid,1,len(a.menuid)) and b.state = @state  where a.state = '1' group by a.menuid order by a.menuid,len(a.menuid),max(a.orderid) ";
+            return DtQuery(sql, new SqlParameter[] { new SqlParameter("@state", "1") });
         }
         /// <summary>
         /// 根据指定父菜单代码查找菜单
@@ -28,10 +28,10 @@ namespace SynoDex.DAL.Objects
         {
             string sql = " select a.menuid,max(a.menuname) as menuname,max(a.menutype) as menutype,max(a.address) as address, "
                        +" max(a.icon) as icon,max(a.target) as target,count(b.menuid) as child from systemmenu a left join systemmenu b on " 
-                       +" a.menuid = substring(b.menuid,1,len(a.menuid)) and len(b.menuid) = " + (parent.Length + 4).ToString()
+                       +" a.menuid = substring(b.menuid,1,len(a.menuid)) and len(b.menuid) = " + (parent.Length + 4).ToString() + " and b.state = @state"
                        +" where a.state = '1' and len(a.menuid) = " + (parent.Length + 2).ToString()
                        +" and a.menuid like @parent + '%' group by a.menuid order by max(a.orderid),a.menuid,len(a.menuid) ";
-            return DtQuery(sql, new SqlParameter[] { new SqlParameter("@parent", parent) });
+            return DtQuery(sql, new SqlParameter[] { new SqlParameter("@parent", parent), new SqlParameter("@state", "1") });
         }
         /// <summary>
         /// 根据父菜单代码查找子菜单代码
