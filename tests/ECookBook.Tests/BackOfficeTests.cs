@@ -55,7 +55,8 @@ CREATE PROCEDURE checkbill(IN p_billid varchar(20), IN p_userid varchar(20), OUT
   UPDATE goodsmain SET state = '2', checkuserid = p_userid, checktime = NOW() WHERE id = p_billid AND state = '1'; SET r = ROW_COUNT(); END //
 DELIMITER ;";
 
-        static readonly DateTime March1 = new DateTime(2024, 3, 1), March31 = new DateTime(2024, 3, 31);
+        // The reports run to March 7, the day of the last approved bill (zb, 11:00).
+        static readonly DateTime March1 = new DateTime(2024, 3, 1), March7 = new DateTime(2024, 3, 7);
 
         public BackOfficeTests()
         {
@@ -208,28 +209,28 @@ DELIMITER ;";
         {
             Storage storage = Factory.GetStorage();
             Assert.Equal("进,1,10|退,-1,1|领,-1,4|退料,1,1|直拨,1,5", Rows(storage.GetProductDetailById("1001"), "billshortname", "numericdirection", "num"));
-            Assert.Equal("2024-03-05,GD202403050001,鲜菜行,早市,2,10,20,1,,进", Rows(storage.GetHistoryPriceById("1001", "", March1, March31, true, false)));
-            Assert.Equal(2, storage.GetHistoryPriceById("1001", "S1", March1, March31, true, true).Rows.Count);
+            Assert.Equal("2024-03-05,GD202403050001,鲜菜行,早市,2,10,20,1,,进", Rows(storage.GetHistoryPriceById("1001", "", March1, March7, true, false)));
+            Assert.Equal(2, storage.GetHistoryPriceById("1001", "S1", March1, March7, true, true).Rows.Count);
         }
 
         [Fact]
         public void SupplierStatisticsCountApprovedPurchasesReturnsAndTransfers()
         {
             Storage storage = Factory.GetStorage();
-            Assert.Equal("进,10|退,1|直拨,5", Rows(storage.GetSupplyStat0("1", "S1", March1, March31), "billshortname", "num"));
-            Assert.Equal("1001,白菜,斤,蔬菜,10,20,1,2,5,10|1002,猪肉,斤,肉类,3,60,,,,", Rows(storage.GetSupplyStat1("", "", March1, March31)));
-            Assert.Equal("蔬菜,10,20,1,2,5,10|肉类,3,60,,,,", Rows(storage.GetSupplyStat2("", "", March1, March31)));
-            Assert.Equal("鲜菜行,13,80,1,2,5,10", Rows(storage.GetSupplyStat3("", "S1", March1, March31)));
+            Assert.Equal("进,10|退,1|直拨,5", Rows(storage.GetSupplyStat0("1", "S1", March1, March7), "billshortname", "num"));
+            Assert.Equal("1001,白菜,斤,蔬菜,10,20,1,2,5,10|1002,猪肉,斤,肉类,3,60,,,,", Rows(storage.GetSupplyStat1("", "", March1, March7)));
+            Assert.Equal("蔬菜,10,20,1,2,5,10|肉类,3,60,,,,", Rows(storage.GetSupplyStat2("", "", March1, March7)));
+            Assert.Equal("鲜菜行,13,80,1,2,5,10", Rows(storage.GetSupplyStat3("", "S1", March1, March7)));
         }
 
         [Fact]
         public void DepartmentConsumptionCountsRequisitionsReturnsAndTransfers()
         {
             Storage storage = Factory.GetStorage();
-            Assert.Equal("领,4|退料,1|直拨,5", Rows(storage.GetDepartmentConsume0("", "", March1, March31), "billshortname", "num"));
-            Assert.Equal("1001,白菜,斤,蔬菜,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume1("", "D1", March1, March31)));
-            Assert.Equal("蔬菜,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume2("1", "", March1, March31)));
-            Assert.Equal("厨房,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume3("", "D1", March1, March31)));
+            Assert.Equal("领,4|退料,1|直拨,5", Rows(storage.GetDepartmentConsume0("", "", March1, March7), "billshortname", "num"));
+            Assert.Equal("1001,白菜,斤,蔬菜,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume1("", "D1", March1, March7)));
+            Assert.Equal("蔬菜,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume2("1", "", March1, March7)));
+            Assert.Equal("厨房,4,8,1,2,5,10", Rows(storage.GetDepartmentConsume3("", "D1", March1, March7)));
         }
 
         [Fact]
