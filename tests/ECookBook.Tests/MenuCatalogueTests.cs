@@ -63,7 +63,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.Equal("回锅肉", menu.GetMenuById((short)1).Rows[0]["menuname"]);
             DataRow row = menu.GetMenu(1).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "微辣", "厨房", "盘" }, new[] { row["tastename"], row["printername"], row["containername"] });
+            menu.ScalarQuery("update menu set taste = null where id = 2");
             Assert.Equal(4, menu.GetMenu().Rows.Count);
+            Assert.Equal("", menu.GetMenu(2).Rows[0]["tastename"].ToString());
             Assert.Equal(new[] { "1", "2", "3", "4" }, Col(menu.GetMenuAll(), "id"));
             Assert.True(menu.IsExistsMenuId("1"));
             Assert.False(menu.IsExistsMenuId("9"));

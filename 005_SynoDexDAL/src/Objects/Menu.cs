@@ -81,12 +81,10 @@ namespace SynoDex.DAL.Objects
                 condition = " and a.id = @id";
                 param.Add(new SqlParameter("@id", values[0].ToString()));
             }
-            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode "
-                       + " left join systemoption c on a.printto = c.optioncode left join systemoption d on a.container = d.optioncode "
-                       + " where 1 = 1 and b.optionid  = " + 1.ToString()
-                       + " and c.optionid = " + 5.ToString()
-                       + " and d.optionid = " + 17.ToString()
-                       + " " + condition  + " order by orderid ";
+            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode and b.optionid  = " + 1.ToString()
+                       + " left join systemoption c on a.printto = c.optioncode and c.optionid = " + 5.ToString()
+                       + " left join systemoption d on a.container = d.optioncode and d.optionid = " + 17.ToString()
+                       + " where 1 = 1 " + condition  + " order by orderid ";
             return DtQuery(sql, param.ToArray());
         }
         /// <summary>
