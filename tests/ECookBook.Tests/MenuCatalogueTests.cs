@@ -115,6 +115,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
 
             Assert.True(menu.DeleteMenuById(dish.Id));
             Assert.False(menu.IsExistsMenuId(dish.Id.ToString()));
+            dish.BigPhoto = dish.SmallPhoto = null;
+            Assert.True(menu.AddMenu(dish));
+            Assert.Equal(1, menu.GetMenuByKey("yxrs").Rows.Count);
         }
 
         [Fact]

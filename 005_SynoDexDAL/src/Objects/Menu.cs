@@ -472,9 +472,9 @@ namespace SynoDex.DAL.Objects
                 param[11] = new SqlParameter("@printto", SqlDbType.VarChar);
                 param[11].Value = menu.PrintTo;
                 param[12] = new SqlParameter("@bigphoto", SqlDbType.VarBinary);
-                param[12].Value = menu.BigPhoto;
+                param[12].Value = (object)menu.BigPhoto ?? DBNull.Value;
                 param[13] = new SqlParameter("@smallphoto", SqlDbType.VarBinary);
-                param[13].Value = menu.SmallPhoto;
+                param[13].Value = (object)menu.SmallPhoto ?? DBNull.Value;
                 param[14] = new SqlParameter("@shortname", SqlDbType.VarChar);
                 param[14].Value = menu.ShortName;
                 param[15] = new SqlParameter("@container", SqlDbType.VarChar);
