@@ -214,6 +214,7 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("84,4,20,28", Col(T.GetSaleItemById(sale), "je"));
             Assert.Equal("青岛啤酒", T.GetSaleItemNameByIndexid(sale, "3"));
             Assert.Equal("1|3", S(T.GetSaleItemByIndex(sale, "1").Rows[0], "menuid", "number"));
+            Assert.Equal("3,2", Col(Factory.GetMenu().GetMenuAll(), "consumecount"));
         }
 
         [Fact]

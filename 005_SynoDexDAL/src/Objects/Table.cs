@@ -1372,6 +1372,11 @@ namespace SynoDex.DAL.Objects
                     strSQL = strSQL + " update a set a.num = a.num - b.num from storage a,(select code,storageid,sum(number) as num from saleproductitem where id = @saleproductid group by code,storageid) b where a.code = b.code and a.storageid = b.storageid " + TranError;
                 }
 
+                // Each billed dish line adds its quantity to the dish's consumecount, which the
+                // sales-sorted device class orders by. Drink codes match no menu row.
+                strSQL = strSQL + " update a set a.consumecount = a.consumecount + b.num from menu a,(select b.menuid,sum(b.number) as num from tableinfo a,tableitem b where a.id = b.id and a.tableid = @tableid and a.state = '" + ((int)Etableinfostate.LOCK).ToString() + "' "
+                    + " and b.state in ( select setting from setting where identifier = 'BillItemValidState' ) group by b.menuid) b where convert(varchar(12),a.id) = b.menuid " + TranError;
+
                 //清除开台表
                 strSQL = strSQL + " delete b from tableinfo a,tableitem b where a.id = b.id and a.tableid = @tableid and a.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' " + TranError;
 
