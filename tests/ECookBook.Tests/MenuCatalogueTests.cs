@@ -187,6 +187,8 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.Equal(new[] { "1", "2", "3" }, Col(dishes, "id"));
             Assert.Equal(new[] { "1", "1", "1" }, Col(dishes, "state"));
             Assert.Equal(new[] { "D01", "D02" }, Col(menuClass.GetAlcohol(""), "code"));
+            Assert.Equal(new[] { "D01", "D02" }, Col(menuClass.GetAlcohol("5"), "code"));
+            Assert.Empty(Col(menuClass.GetAlcohol("1"), "code"));
         }
 
         [Fact]

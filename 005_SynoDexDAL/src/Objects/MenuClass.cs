@@ -282,10 +282,10 @@ namespace SynoDex.DAL.Objects
         public DataTable GetAlcohol(string classId)
         {
             string sql = " select a.code,a.productname,a.unit,a.price,a.isshowpad,a.orderid,a.id from product a,setting b,class c where a.classid = c.id and b.setting = c.classmodeid "
-            + " and b.identifier='AlcoholClassMode' order by a.orderid ";
+            + " and b.identifier='AlcoholClassMode' " + (string.IsNullOrEmpty(classId) ? "" : " and a.classid = @classid ") + " order by a.orderid ";
 
 
-            return DtQuery(sql, new SqlParameter[] { });
+            return DtQuery(sql, new SqlParameter[] { new SqlParameter("@classid", classId ?? "") });
         }
 
 
