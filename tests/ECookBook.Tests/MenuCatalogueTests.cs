@@ -234,6 +234,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             MenuClass menuClass = Factory.GetMenuClass();
             Assert.True(menuClass.ChangeMenuState("1", "2", false));
             Assert.Equal(new[] { "1", "0", "1" }, Col(menuClass.GetMenuByClassId("1"), "state"));
+            Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetMenuByClass(1), "id"));
+            Assert.Equal(new[] { "1", "4", "3" }, Col(Factory.GetMenu().GetMenuByClassMode(10001), "id"));
+            Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetDeviceMenuByClassId(1), "id"));
             Assert.True(menuClass.ChangeAlcoholState("D01", false));
             Assert.Equal(new[] { "02", "01" }, Col(menuClass.GetAlcohol(""), "isshowpad"));
             Assert.Equal(new[] { "D02" }, Col(Factory.GetMenu().GetDeviceMenuByClassId(10002), "id"));

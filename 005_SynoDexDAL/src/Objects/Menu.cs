@@ -19,7 +19,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public DataTable GetMenuByClass(short classid)
         {
-            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and a.id = b.menuid "
+            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and b.state = '1' and a.id = b.menuid "
                        + " and b.classid = c.id and c.classmodeid = d.id and b.classid = " + classid.ToString()
                        + " order by a.Commend desc,b.orderid ";                      
             return DtQuery(sql, null);
@@ -31,7 +31,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public DataTable GetMenuByClassMode(short classmodeid)
         {
-            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and a.id = b.menuid "
+            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and b.state = '1' and a.id = b.menuid "
                        + " and b.classid = c.id and c.classmodeid = d.id and d.id = " + classmodeid.ToString()
                        + " order by a.Commend desc,b.orderid  ";
             return DtQuery(sql, null);
@@ -418,7 +418,7 @@ namespace SynoDex.DAL.Objects
                 else
                 {
                     sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b where " 
-                        +" a.id = b.menuid and a.state = '1' and b.classid = '" + classId.ToString() + "' order by b.orderid ";
+                        +" a.id = b.menuid and a.state = '1' and b.state = '1' and b.classid = '" + classId.ToString() + "' order by b.orderid ";
                 }
             }
             return DtQuery(sql, new SqlParameter[] { });
