@@ -63,7 +63,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.Equal("回锅肉", menu.GetMenuById((short)1).Rows[0]["menuname"]);
             DataRow row = menu.GetMenu(1).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "微辣", "厨房", "盘" }, new[] { row["tastename"], row["printername"], row["containername"] });
+            menu.ScalarQuery("update menu set taste = null where id = 2");
             Assert.Equal(4, menu.GetMenu().Rows.Count);
+            Assert.Equal("", menu.GetMenu(2).Rows[0]["tastename"].ToString());
             Assert.Equal(new[] { "1", "2", "3", "4" }, Col(menu.GetMenuAll(), "id"));
             Assert.True(menu.IsExistsMenuId("1"));
             Assert.False(menu.IsExistsMenuId("9"));
@@ -113,6 +115,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
 
             Assert.True(menu.DeleteMenuById(dish.Id));
             Assert.False(menu.IsExistsMenuId(dish.Id.ToString()));
+            dish.BigPhoto = dish.SmallPhoto = null;
+            Assert.True(menu.AddMenu(dish));
+            Assert.Equal(1, menu.GetMenuByKey("yxrs").Rows.Count);
         }
 
         [Fact]
@@ -182,6 +187,8 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.Equal(new[] { "1", "2", "3" }, Col(dishes, "id"));
             Assert.Equal(new[] { "1", "1", "1" }, Col(dishes, "state"));
             Assert.Equal(new[] { "D01", "D02" }, Col(menuClass.GetAlcohol(""), "code"));
+            Assert.Equal(new[] { "D01", "D02" }, Col(menuClass.GetAlcohol("5"), "code"));
+            Assert.Empty(Col(menuClass.GetAlcohol("1"), "code"));
         }
 
         [Fact]
@@ -227,6 +234,9 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             MenuClass menuClass = Factory.GetMenuClass();
             Assert.True(menuClass.ChangeMenuState("1", "2", false));
             Assert.Equal(new[] { "1", "0", "1" }, Col(menuClass.GetMenuByClassId("1"), "state"));
+            Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetMenuByClass(1), "id"));
+            Assert.Equal(new[] { "1", "4", "3" }, Col(Factory.GetMenu().GetMenuByClassMode(10001), "id"));
+            Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetDeviceMenuByClassId(1), "id"));
             Assert.True(menuClass.ChangeAlcoholState("D01", false));
             Assert.Equal(new[] { "02", "01" }, Col(menuClass.GetAlcohol(""), "isshowpad"));
             Assert.Equal(new[] { "D02" }, Col(Factory.GetMenu().GetDeviceMenuByClassId(10002), "id"));

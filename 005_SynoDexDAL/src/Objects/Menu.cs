@@ -19,7 +19,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public DataTable GetMenuByClass(short classid)
         {
-            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and a.id = b.menuid "
+            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and b.state = '1' and a.id = b.menuid "
                        + " and b.classid = c.id and c.classmodeid = d.id and b.classid = " + classid.ToString()
                        + " order by a.Commend desc,b.orderid ";                      
             return DtQuery(sql, null);
@@ -31,7 +31,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public DataTable GetMenuByClassMode(short classmodeid)
         {
-            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and a.id = b.menuid "
+            string sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b,class c,classmode d where a.state = '1' and b.state = '1' and a.id = b.menuid "
                        + " and b.classid = c.id and c.classmodeid = d.id and d.id = " + classmodeid.ToString()
                        + " order by a.Commend desc,b.orderid  ";
             return DtQuery(sql, null);
@@ -81,12 +81,10 @@ namespace SynoDex.DAL.Objects
                 condition = " and a.id = @id";
                 param.Add(new SqlParameter("@id", values[0].ToString()));
             }
-            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode "
-                       + " left join systemoption c on a.printto = c.optioncode left join systemoption d on a.container = d.optioncode "
-                       + " where 1 = 1 and b.optionid  = " + 1.ToString()
-                       + " and c.optionid = " + 5.ToString()
-                       + " and d.optionid = " + 17.ToString()
-                       + " " + condition  + " order by orderid ";
+            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode and b.optionid  = " + 1.ToString()
+                       + " left join systemoption c on a.printto = c.optioncode and c.optionid = " + 5.ToString()
+                       + " left join systemoption d on a.container = d.optioncode and d.optionid = " + 17.ToString()
+                       + " where 1 = 1 " + condition  + " order by orderid ";
             return DtQuery(sql, param.ToArray());
         }
         /// <summary>
@@ -420,7 +418,7 @@ namespace SynoDex.DAL.Objects
                 else
                 {
                     sql = " select a.id,a.menuname,a.unit,a.price from menu a,menuclass b where " 
-                        +" a.id = b.menuid and a.state = '1' and b.classid = '" + classId.ToString() + "' order by b.orderid ";
+                        +" a.id = b.menuid and a.state = '1' and b.state = '1' and b.classid = '" + classId.ToString() + "' order by b.orderid ";
                 }
             }
             return DtQuery(sql, new SqlParameter[] { });
@@ -474,9 +472,9 @@ namespace SynoDex.DAL.Objects
                 param[11] = new SqlParameter("@printto", SqlDbType.VarChar);
                 param[11].Value = menu.PrintTo;
                 param[12] = new SqlParameter("@bigphoto", SqlDbType.VarBinary);
-                param[12].Value = menu.BigPhoto;
+                param[12].Value = (object)menu.BigPhoto ?? DBNull.Value;
                 param[13] = new SqlParameter("@smallphoto", SqlDbType.VarBinary);
-                param[13].Value = menu.SmallPhoto;
+                param[13].Value = (object)menu.SmallPhoto ?? DBNull.Value;
                 param[14] = new SqlParameter("@shortname", SqlDbType.VarChar);
                 param[14].Value = menu.ShortName;
                 param[15] = new SqlParameter("@container", SqlDbType.VarChar);
