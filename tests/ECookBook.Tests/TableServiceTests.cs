@@ -243,6 +243,7 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("A01|1|108|4|一号桌", S(state.Select("optioncode = 'A01'")[0], "optioncode", "state", "total", "people", "optionname"));
             Assert.Equal("9,9", string.Join(",", state.Select("optioncode <> 'A01'").Select(r => r["state"])));
             Assert.Equal("A01", Col(T.GetTable("1", "1"), "optioncode"));
+            Assert.Equal("A02,A03", string.Join(",", T.GetTable("1", "9").Select("", "optioncode").Select(r => r["optioncode"])));
             Assert.Equal("9|4", T.GetStateByTableId("A03") + "|" + T.GetTableCurrentNumberById("A01"));
             Assert.Equal("A02,A03", Col(T.GetUnUsedTable("1", today, "01"), "optioncode"));
             Assert.Equal("A02", Col(T.GetUnUsedTable("", "20990101", "01"), "optioncode"));

@@ -985,7 +985,7 @@ namespace SynoDex.DAL.Objects
             }
             if (state != "")
             {
-                strState = " and b.state = @state ";
+                strState = " and isnull(b.state,'9') = @state ";
             }
             string strSQL = "";
         
