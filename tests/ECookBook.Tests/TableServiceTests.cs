@@ -186,6 +186,10 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("-1013", T.TransferTable("A01", "A02", "w01"));
             Assert.Equal("-1011", T.TransferTable("A03", "A02", "w01"));
 
+            // A02's only line moves away; its open order stays, with no lines.
+            Assert.Equal("1", T.TransferItem("A02", "A01", "1", "w01"));
+            Assert.Equal("202001010002|0", S(T.GetTableInfoById("A02").Rows[0], "id", "menucount"));
+            Assert.Empty(T.GetTableMenuByTableId("A02", false).Rows);
             Assert.Equal("1", T.TransferItem("A01", "A02", "1", "w01"));
             Assert.Equal("1|3|1", S(Line("A02", 2), "menuid", "number", "state"));
             Assert.Equal("4", S(Line("A01", 1), "state"));

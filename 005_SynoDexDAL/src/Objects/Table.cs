@@ -1461,9 +1461,9 @@ namespace SynoDex.DAL.Objects
         public DataTable GetTableInfoById(string tableid)
         {
             string strSQL;
-            // isnull maps an order with no items to NEW so the left join keeps it. menucount
-            // counts the non-deleted lines, with one row per open order.
-            strSQL = " select a.id,max(a.intime) as intime,max(a.number) as number,max(a.memo) as memo,count(b.id) as menucount  from tableinfo a left join tableitem b on a.id = b.id where a.tableid = @tableid and a.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' and isnull(b.state,'" + ((int)Emenuitemstate.NEW).ToString() + "') <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' group by a.id ";
+            // The line state is tested in the join, so an open order whose lines are all deleted
+            // is kept. menucount counts the non-deleted lines, with one row per open order.
+            strSQL = " select a.id,max(a.intime) as intime,max(a.number) as number,max(a.memo) as memo,count(b.id) as menucount  from tableinfo a left join tableitem b on a.id = b.id and isnull(b.state,'" + ((int)Emenuitemstate.NEW).ToString() + "') <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' where a.tableid = @tableid and a.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' group by a.id ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
 
