@@ -198,6 +198,11 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("1", T.TransferTable("A01", "A03", "w01"));
             Assert.Equal("202001010001", T.GetTableInfoCurrentIdByTableId("A03"));
             Assert.False(T.CheckTableIsUsed("A01"));
+
+            // A01 booked for now is not offered, as TransferTable refuses it.
+            Assert.True(T.AddTableInfoByState("A01", 2, "w01", "", "", "2", "w01", "", out string booked, "01", T.GetCurrentDatetm()));
+            Assert.Equal("", Col(T.GetTransferAvailability("A02"), "optioncode"));
+            Assert.Equal("-1013", T.TransferTable("A02", "A01", "w01"));
         }
 
         [Fact]

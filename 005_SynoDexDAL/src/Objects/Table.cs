@@ -1526,9 +1526,9 @@ namespace SynoDex.DAL.Objects
             // Candidates are tables showing '9', other than the current one.
             strSQL = " select * from " +
                 "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state from systemoption a left join tableinfo b on a.optioncode = b.tableid " +
-                "  and b.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TABLE + "  " +
+                "  and (b.state <> '" + (int)Etableinfostate.CONSUME + "' or b.datetm = @datetm and b.period = @period) where a.optionid = " + (int)Eoption.TABLE + "  " +
                 "  ) a where state = '9' and optioncode <> @tableid order by a.reserve1,a.orderid ";
-            return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
+            return DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@tableid", tableid) });
         }
 
         /// <summary>
