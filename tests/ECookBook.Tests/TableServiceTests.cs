@@ -266,7 +266,8 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("2", Col(T.GetItemByTableidAndState("A01", "3"), "keyId"));
             Assert.Equal("宫保鸡丁,米饭,青岛啤酒,宫保鸡丁", Col(T.GetTableMenuByTableId("A01", false), "menuname"));
             Assert.Null(T.GetTableMenuByTableId("A02", false));
-            Assert.Equal("宫保鸡丁,米饭", Col(T.GetTableMenuBySubscribeId("1", false), "menuname"));
+            Assert.True(T.AddItemByTableinfoId("209901010001", "D01", 10, 10, 1, "1"));
+            Assert.Equal("宫保鸡丁,米饭,青岛啤酒", Col(T.GetTableMenuBySubscribeId("1", false), "menuname"));
             Assert.Equal("3|3", T.GetTableItemState("A01", "2", "") + "|" + T.GetTableItemStateBySubscribeId("1", "2", ""));
             Assert.True(T.CheckItemExists("A01", 1, 1));
             Assert.False(T.CheckItemExists("A01", 2, 1));

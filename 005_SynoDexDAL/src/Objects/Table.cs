@@ -1117,7 +1117,7 @@ namespace SynoDex.DAL.Objects
             {
                 return null;
             }
-            strSQL = " select a.id,a.menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause from menu a,tableitem b,tableinfo c" +
+            strSQL = " select a.id,a.pname as menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause from v_menu a,tableitem b,tableinfo c" +
                         " where  a.id = b.menuid and b.id = c.id and c.id = @tableinfoId" +
                         " and b.state <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' " +
                         " order by b.indexid ";
