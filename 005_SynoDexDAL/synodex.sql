@@ -769,8 +769,8 @@ DROP FUNCTION IF EXISTS GenInventoryBillId;
 
 DELIMITER //
 
--- New order id: yyyyMMdd + 4-digit sequence of the day, unique over tableinfo and sale
--- (a paid order's id lives on in sale after its tableinfo row is deleted).
+-- New order id: yyyyMMdd + 4-digit sequence of the day, unique over tableinfo, sale and subscribe
+-- (a paid order's id lives on in sale, a cancelled or deleted booking's in subscribe.saleid).
 CREATE FUNCTION GenIdByTableAndDate(p_table varchar(50)) RETURNS varchar(12)
 NOT DETERMINISTIC READS SQL DATA
 BEGIN
@@ -783,6 +783,8 @@ BEGIN
     SELECT MAX(id) AS x FROM tableinfo WHERE id LIKE CONCAT(d, '%') AND id REGEXP '^[0-9]{12}$'
     UNION ALL
     SELECT MAX(id) FROM sale WHERE id LIKE CONCAT(d, '%') AND id REGEXP '^[0-9]{12}$'
+    UNION ALL
+    SELECT MAX(saleid) FROM subscribe WHERE saleid LIKE CONCAT(d, '%') AND saleid REGEXP '^[0-9]{12}$'
   ) t;
   RETURN CONCAT(d, LPAD(IFNULL(CAST(RIGHT(m, 4) AS unsigned), 0) + 1, 4, '0'));
 END //

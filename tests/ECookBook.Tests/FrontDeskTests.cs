@@ -95,6 +95,9 @@ insert into serviceinfo(tm,tableid,content,state) values (now() - interval 1 day
             Assert.False(subscribe.CheckSubscribeExists("A02", D, "P1", -1));
             Assert.True(subscribe.UpdateSubscibeState(1, "1"));
             Assert.Equal("1", subscribe.GetSubscribeStateById(1));
+            // Their order ids stay with the bookings and are not given out again.
+            Assert.True(Factory.GetTable().AddTableInfo("A01", 2, "u1", "", "", "u1", ""));
+            Assert.Equal(D + "0003", Factory.GetTable().GetTableInfoCurrentIdByTableId("A01"));
         }
 
         [Fact]
