@@ -186,6 +186,10 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("-1013", T.TransferTable("A01", "A02", "w01"));
             Assert.Equal("-1011", T.TransferTable("A03", "A02", "w01"));
 
+            // A02's only line moves away; its open order stays, with no lines.
+            Assert.Equal("1", T.TransferItem("A02", "A01", "1", "w01"));
+            Assert.Equal("202001010002|0", S(T.GetTableInfoById("A02").Rows[0], "id", "menucount"));
+            Assert.Empty(T.GetTableMenuByTableId("A02", false).Rows);
             Assert.Equal("1", T.TransferItem("A01", "A02", "1", "w01"));
             Assert.Equal("1|3|1", S(Line("A02", 2), "menuid", "number", "state"));
             Assert.Equal("4", S(Line("A01", 1), "state"));
@@ -194,6 +198,11 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("1", T.TransferTable("A01", "A03", "w01"));
             Assert.Equal("202001010001", T.GetTableInfoCurrentIdByTableId("A03"));
             Assert.False(T.CheckTableIsUsed("A01"));
+
+            // A01 booked for now is not offered, as TransferTable refuses it.
+            Assert.True(T.AddTableInfoByState("A01", 2, "w01", "", "", "2", "w01", "", out string booked, "01", T.GetCurrentDatetm()));
+            Assert.Equal("", Col(T.GetTransferAvailability("A02"), "optioncode"));
+            Assert.Equal("-1013", T.TransferTable("A02", "A01", "w01"));
         }
 
         [Fact]
@@ -244,6 +253,7 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("A01|1|108|4|一号桌", S(state.Select("optioncode = 'A01'")[0], "optioncode", "state", "total", "people", "optionname"));
             Assert.Equal("9,9", string.Join(",", state.Select("optioncode <> 'A01'").Select(r => r["state"])));
             Assert.Equal("A01", Col(T.GetTable("1", "1"), "optioncode"));
+            Assert.Equal("A02,A03", string.Join(",", T.GetTable("1", "9").Select("", "optioncode").Select(r => r["optioncode"])));
             Assert.Equal("9|4", T.GetStateByTableId("A03") + "|" + T.GetTableCurrentNumberById("A01"));
             Assert.Equal("A02,A03", Col(T.GetUnUsedTable("1", today, "01"), "optioncode"));
             Assert.Equal("A02", Col(T.GetUnUsedTable("", "20990101", "01"), "optioncode"));
@@ -257,7 +267,8 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("2", Col(T.GetItemByTableidAndState("A01", "3"), "keyId"));
             Assert.Equal("宫保鸡丁,米饭,青岛啤酒,宫保鸡丁", Col(T.GetTableMenuByTableId("A01", false), "menuname"));
             Assert.Null(T.GetTableMenuByTableId("A02", false));
-            Assert.Equal("宫保鸡丁,米饭", Col(T.GetTableMenuBySubscribeId("1", false), "menuname"));
+            Assert.True(T.AddItemByTableinfoId("209901010001", "D01", 10, 10, 1, "1"));
+            Assert.Equal("宫保鸡丁,米饭,青岛啤酒", Col(T.GetTableMenuBySubscribeId("1", false), "menuname"));
             Assert.Equal("3|3", T.GetTableItemState("A01", "2", "") + "|" + T.GetTableItemStateBySubscribeId("1", "2", ""));
             Assert.True(T.CheckItemExists("A01", 1, 1));
             Assert.False(T.CheckItemExists("A01", 2, 1));

@@ -985,7 +985,7 @@ namespace SynoDex.DAL.Objects
             }
             if (state != "")
             {
-                strState = " and b.state = @state ";
+                strState = " and isnull(b.state,'9') = @state ";
             }
             string strSQL = "";
         
@@ -1117,7 +1117,7 @@ namespace SynoDex.DAL.Objects
             {
                 return null;
             }
-            strSQL = " select a.id,a.menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause from menu a,tableitem b,tableinfo c" +
+            strSQL = " select a.id,a.pname as menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause from v_menu a,tableitem b,tableinfo c" +
                         " where  a.id = b.menuid and b.id = c.id and c.id = @tableinfoId" +
                         " and b.state <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' " +
                         " order by b.indexid ";
@@ -1466,9 +1466,9 @@ namespace SynoDex.DAL.Objects
         public DataTable GetTableInfoById(string tableid)
         {
             string strSQL;
-            // isnull maps an order with no items to NEW so the left join keeps it. menucount
-            // counts the non-deleted lines, with one row per open order.
-            strSQL = " select a.id,max(a.intime) as intime,max(a.number) as number,max(a.memo) as memo,count(b.id) as menucount  from tableinfo a left join tableitem b on a.id = b.id where a.tableid = @tableid and a.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' and isnull(b.state,'" + ((int)Emenuitemstate.NEW).ToString() + "') <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' group by a.id ";
+            // The line state is tested in the join, so an open order whose lines are all deleted
+            // is kept. menucount counts the non-deleted lines, with one row per open order.
+            strSQL = " select a.id,max(a.intime) as intime,max(a.number) as number,max(a.memo) as memo,count(b.id) as menucount  from tableinfo a left join tableitem b on a.id = b.id and isnull(b.state,'" + ((int)Emenuitemstate.NEW).ToString() + "') <> '" + ((int)Emenuitemstate.DELETE).ToString() + "' where a.tableid = @tableid and a.state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' group by a.id ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
         }
 
@@ -1531,9 +1531,9 @@ namespace SynoDex.DAL.Objects
             // Candidates are tables showing '9', other than the current one.
             strSQL = " select * from " +
                 "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state from systemoption a left join tableinfo b on a.optioncode = b.tableid " +
-                "  and b.state <> '" + (int)Etableinfostate.CONSUME + "' where a.optionid = " + (int)Eoption.TABLE + "  " +
+                "  and (b.state <> '" + (int)Etableinfostate.CONSUME + "' or b.datetm = @datetm and b.period = @period) where a.optionid = " + (int)Eoption.TABLE + "  " +
                 "  ) a where state = '9' and optioncode <> @tableid order by a.reserve1,a.orderid ";
-            return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
+            return DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()), Param("@tableid", tableid) });
         }
 
         /// <summary>
