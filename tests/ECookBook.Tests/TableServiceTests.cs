@@ -273,6 +273,13 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.True(T.CheckItemExists("A01", 1, 1));
             Assert.False(T.CheckItemExists("A01", 2, 1));
             Assert.Equal("退菜,新单,已下,已上,删除,", string.Join(",", new[] { "0", "1", "2", "3", "4", "" }.Select(T.GetMenuitemState)));
+
+            // An open table whose only line was removed is still used, not free.
+            Assert.True(T.AddTableInfo("A02", 2, "w01", "", "", "w01", ""));
+            Assert.True(T.AddItem("A02", "2", 2, 2, 1, "0"));
+            Assert.True(T.RemoveItem("A02", 1));
+            Assert.Equal("1", S(T.GetTable("A02").Rows[0], "state"));
+            Assert.Equal("A03", Col(T.GetTable("1", "9"), "optioncode"));
         }
     }
 }

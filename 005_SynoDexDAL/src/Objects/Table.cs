@@ -990,8 +990,9 @@ namespace SynoDex.DAL.Objects
             string strSQL = "";
         
             // Unlike GetTableState, rows are not reduced to one per table, and comped lines and
-            // the BillItemValidState setting are not filtered. isnull maps an order with no items
-            // to NEW so it survives the where clause. Empty deskClass or state drops that filter.
+            // the BillItemValidState setting are not filtered. Removed and cancelled lines drop out
+            // in the join, so an order with no live line still holds its table. Empty deskClass or
+            // state drops that filter.
             strSQL = "  select a.optioncode,a.optionname,isnull(b.state,'9') as state,a.reserve1 as deskclass,a.id,isnull(b.printcounter,0) as printcounter,isnull(b.total,0) as total,isnull(b.number,'') as people,isnull(b.clientname,'') as clientname " +
                     @"     from systemoption a left join " +
                     @"  (     select max(a.t) as t,a.id,a.tableid,max(a.printcounter) as printcounter,max(a.state) as state,isnull(sum(b.realprice*b.number),0)  as total,max(a.number) as number,max(a.clientname) as clientname " +
@@ -1001,7 +1002,7 @@ namespace SynoDex.DAL.Objects
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @"      )" + 
                     @"      a left join tableitem b on a.id = b.id " +
-                    @"       where isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
+                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
                     @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  "+
                     @" " + strDeskclass + " " +strState + " order by b.tableid,b.t,b.id  ";
@@ -1025,7 +1026,7 @@ namespace SynoDex.DAL.Objects
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @"      )" + 
                     @"      a left join tableitem b on a.id = b.id " +
-                    @"       where isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
+                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
                     @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  and a.optioncode = @tableId" +
                     @" order by b.tableid,b.t,b.id  ";
