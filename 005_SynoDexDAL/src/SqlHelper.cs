@@ -289,9 +289,9 @@ namespace SynoDex.DAL
 				{
 					connection = new System.Data.SqlClient.SqlConnection(connectString);
 					cmd = new System.Data.SqlClient.SqlCommand(strSql, connection);
-					cmd.CommandType = CommandType.StoredProcedure;
 					connection.Open();
 				}
+				cmd.CommandType = CommandType.StoredProcedure;
 				if(paras != null)
 				{
 					foreach(System.Data.SqlClient.SqlParameter para in paras)

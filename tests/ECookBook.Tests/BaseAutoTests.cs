@@ -82,6 +82,11 @@ DELIMITER ;";
 
             Assert.False(options.AddData(Record("x6", "代金券", ""), out id, out error, 8));
             Assert.Equal("编号错误！须为数字", error);
+
+            // A value named by an auto procedure and a blank number go in as parameters.
+            options.ScalarQuery("update userinterface set AutoProcedureName = 'upper([__parameter__:optionname])' where fieldname = 'reserve3'");
+            Assert.True(options.AddData(new Hashtable { { "optioncode", "06" }, { "optionname", "O'Neil" }, { "orderid", "" }, { "printers", "" } }, out id, out error, 8), error);
+            Assert.Equal("O'Neil,0,O'NEIL", Query("select optionname,orderid,reserve3 from systemoption where id = " + id));
         }
 
         [Fact]
@@ -92,6 +97,12 @@ DELIMITER ;";
             Assert.Equal("P2,0|P2,1", Query("select optionid,state from menuoption where menuid = 3 order by id"));
             Assert.False(options.UpdateData(3, Record("ab", "记账", "[P2]"), out error, 8));
             Assert.Equal("编号错误！须为数字", error);
+
+            options.ScalarQuery("update userinterface set AutoProcedureName = 'upper([__parameter__:optionname])' where fieldname = 'memos'");
+            Hashtable record = Record("33", "O'Neil", "[P2]");
+            record["orderid"] = "";
+            Assert.True(options.UpdateData(3, record, out error, 8), error);
+            Assert.Equal("O'Neil,0,O'NEIL", Query("select optionname,orderid,memos from systemoption where id = 3"));
         }
 
         [Fact]
@@ -156,6 +167,21 @@ DELIMITER ;";
             Assert.True(options.ExecAfterSave(options.GetAfterSave("4", "8"), 1, "1"));
             Assert.Equal("saved1", Query("select memos from systemoption where id = 1"));
             Assert.False(options.ExecAfterSave("aftersave", 99, "0"));
+        }
+
+        [Fact]
+        public void ServerChecksAndAfterSaveGiveTheirConnectionsBack()
+        {
+            string sessions = "select variable_value from information_schema.global_status where variable_name = 'THREADS_CONNECTED'";
+            int before = int.Parse(Query(sessions));
+            for (int i = 0; i < 3; i++)
+            {
+                options.UpdateData(3, Record("33", "记账", "[P2]"), out string error, 8);
+                options.AddData(Record("x" + i, "代金券", ""), out string id, out error, 8);
+                options.CheckDelete(1, "8", out error);
+                options.ExecAfterSave("aftersave", 1, "1");
+            }
+            Assert.InRange(int.Parse(Query(sessions)) - before, -12, 2);
         }
 
         [Fact]

@@ -48,7 +48,7 @@ insert into tableitem(id,indexid,menuid,number,state,isalcohol) values ('T1',1,'
             Assert.Equal(16, make.GetAvgPrice(0));
             Assert.Equal(new[] { "1", "3", "9", "10", "11", "12" }, Col(make.GetMeatOrCole(1), "id").OrderBy(int.Parse));
             Assert.Equal(new[] { "2", "6", "7", "8", "13" }, Col(make.GetMeatOrCole(0), "id").OrderBy(int.Parse));
-            Assert.Equal(10m / 11, make.GetMeatRate());
+            Assert.Equal(6m / 11, make.GetMeatRate());
             Assert.Equal(25, make.Get5Value(0.7m, 30, 10));
             Assert.Equal(new List<int> { 35, 45, 45 }, make.GetPerCustomerRange(0.7m));
         }

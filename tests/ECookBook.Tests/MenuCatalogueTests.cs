@@ -102,12 +102,14 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
 
             dish.Menuname = "鱼香肉丝2";
             dish.Stuffs = "P03";
+            dish.Assistant = "";
             dish.Menuoption = "O2";
             dish.BigPhoto = null;
             Assert.True(menu.UpdateMenu(dish));
             Assert.Equal("鱼香肉丝2", menu.GetMenuById((short)dish.Id).Rows[0]["menuname"]);
             Assert.Equal("牛肉", menu.GetMenuRawStuffString(dish.Id, "0"));
             Assert.Equal(new[] { "O2" }, Col(menu.GetMenuOption(dish.Id), "optioncode"));
+            Assert.Equal("P03", menu.ScalarQuery("select group_concat(rawmaterialid) from menustuff where menuid = " + dish.Id));
             Assert.Equal(new byte[] { 1, 2, 3 }, menu.GetImage(dish.Id));
             dish.BigPhoto = new byte[] { 9 };
             Assert.True(menu.UpdateMenu(dish));
@@ -116,8 +118,10 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.True(menu.DeleteMenuById(dish.Id));
             Assert.False(menu.IsExistsMenuId(dish.Id.ToString()));
             dish.BigPhoto = dish.SmallPhoto = null;
+            dish.Menuoption = "";
             Assert.True(menu.AddMenu(dish));
             Assert.Equal(1, menu.GetMenuByKey("yxrs").Rows.Count);
+            Assert.Equal("0", menu.ScalarQuery("select count(*) from menuoption where optionid = ''").ToString());
         }
 
         [Fact]

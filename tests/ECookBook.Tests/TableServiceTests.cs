@@ -224,6 +224,12 @@ insert into tableitem(id,indexid,menuid,originalprice,realprice,number,state,lar
             Assert.Equal("青岛啤酒", T.GetSaleItemNameByIndexid(sale, "3"));
             Assert.Equal("1|3", S(T.GetSaleItemByIndex(sale, "1").Rows[0], "menuid", "number"));
             Assert.Equal("3,2", Col(Factory.GetMenu().GetMenuAll(), "consumecount"));
+            Assert.Equal("宫保鸡丁,米饭,青岛啤酒,宫保鸡丁", Col(T.GetTableMenuByTableId("A01", true), "menuname"));
+
+            // An order with no line to bill is still kept as a sale.
+            Assert.True(T.AddTableInfo("A02", 2, "w01", "", "", "w01", ""));
+            Assert.True(T.Pay("A02", "", "A_0", "w01"));
+            Assert.Equal("0|0|0", S(T.GetLastConsumeByTableid("A02").Rows[0], "total", "paymoney", "givechange"));
         }
 
         [Fact]

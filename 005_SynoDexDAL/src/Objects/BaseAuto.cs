@@ -409,7 +409,9 @@ namespace SynoDex.DAL.Objects
 									//[__parameter__:user]
 									string p = q.Substring(q.IndexOf("[__parameter__:")+15);
 									p = p.Substring(0,p.IndexOf("]"));
-									q = q.Substring(0,q.IndexOf("["))+"'"+hb[p].ToString()+"'"+q.Substring(q.IndexOf("]")+1);
+									string autoParmName = "@a"+valueParms.Count.ToString();
+									q = q.Substring(0,q.IndexOf("["))+autoParmName+q.Substring(q.IndexOf("]")+1);
+									valueParms.Add(new SqlParameter(autoParmName,hb[p].ToString()));
 								}
 								_fieldValuesForCommand = q;
 							}
@@ -419,6 +421,7 @@ namespace SynoDex.DAL.Objects
 								{				
 									bool bIsNumeric = (row["valueType"].ToString()=="1");
 									string fieldValue="";
+									string sign="";
 									if(!hb.ContainsKey(_fieldName))
 									{
 										fieldValue="0";
@@ -435,7 +438,7 @@ namespace SynoDex.DAL.Objects
 										fieldValue = fieldValue.Replace(",","");
 										if(row["numericdirection"].ToString()=="-1")
 										{
-											fieldValue = "-1*"+fieldValue;
+											sign = "-1*";
 										}
 									}
 									//假如输入方式为时间并且为时间格式，后面要加HH:mm:ss，凡是所有含有HH:mm:ss的正则以前缀为空格区分。
@@ -453,10 +456,17 @@ namespace SynoDex.DAL.Objects
 										conn.Open();
 										cmd.CommandType = CommandType.StoredProcedure;
 										cmd.Parameters.Add(new SqlParameter("@value",SqlDbType.VarChar));
-										cmd.Parameters["@value"].Value = fieldValue;
+										cmd.Parameters["@value"].Value = sign+fieldValue;
 										cmd.Parameters.Add(new SqlParameter("@return",SqlDbType.VarChar)); 
 										cmd.Parameters["@return"].Direction = ParameterDirection.ReturnValue;
-										cmd.ExecuteNonQuery();
+										try
+										{
+											cmd.ExecuteNonQuery();
+										}
+										finally
+										{
+											conn.Close();
+										}
 										if(cmd.Parameters["@return"].Value.ToString()!="1")
 										{
 											string checkrserverrormsg="";
@@ -472,7 +482,8 @@ namespace SynoDex.DAL.Objects
 									{
 										if(bIsNumeric)
 										{
-											_fieldValuesForCommand=fieldValue;
+											_fieldValuesForCommand=sign+"@v_"+_fieldName;
+											valueParms.Add(new SqlParameter("@v_"+_fieldName,fieldValue==""?0m:decimal.Parse(fieldValue,System.Globalization.CultureInfo.InvariantCulture)));
 										}
 										else
 										{
@@ -861,7 +872,9 @@ namespace SynoDex.DAL.Objects
 									//[__parameter__:user]
 									string p = q.Substring(q.IndexOf("[__parameter__:")+15);
 									p = p.Substring(0,p.IndexOf("]"));
-									q = q.Substring(0,q.IndexOf("["))+"'"+hb[p].ToString()+"'"+q.Substring(q.IndexOf("]")+1);
+									string autoParmName = "@a"+valueParms.Count.ToString();
+									q = q.Substring(0,q.IndexOf("["))+autoParmName+q.Substring(q.IndexOf("]")+1);
+									valueParms.Add(new SqlParameter(autoParmName,hb[p].ToString()));
 								}
 
 								strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+q;
@@ -873,6 +886,7 @@ namespace SynoDex.DAL.Objects
 						{				
 							bool bIsNumeric = (_valueType=="1");
 							string fieldValue="";
+							string sign="";
 							if(!hb.ContainsKey(_fieldName))
 							{
 								fieldValue="0";
@@ -887,7 +901,7 @@ namespace SynoDex.DAL.Objects
 								fieldValue = fieldValue.Replace(",","");
 								if(row["numericdirection"].ToString()=="-1")
 								{
-									fieldValue = "-1*"+fieldValue;
+									sign = "-1*";
 								}
 							}
 							//假如输入方式为时间并且为时间格式，后面要加HH:mm:ss，凡是所有含有HH:mm:ss的正则以前缀为空格区分。
@@ -904,10 +918,17 @@ namespace SynoDex.DAL.Objects
 								conn.Open();
 								cmd.CommandType = CommandType.StoredProcedure;
 								cmd.Parameters.Add(new SqlParameter("@value",SqlDbType.VarChar));
-								cmd.Parameters["@value"].Value = fieldValue;
+								cmd.Parameters["@value"].Value = sign+fieldValue;
 								cmd.Parameters.Add(new SqlParameter("@return",SqlDbType.VarChar)); 
 								cmd.Parameters["@return"].Direction = ParameterDirection.ReturnValue;
-								cmd.ExecuteNonQuery();
+								try
+								{
+									cmd.ExecuteNonQuery();
+								}
+								finally
+								{
+									conn.Close();
+								}
 								if(cmd.Parameters["@return"].Value.ToString()!="1")
 								{
 									string checkrserverrormsg="";
@@ -924,7 +945,8 @@ namespace SynoDex.DAL.Objects
 							{
 								if(bIsNumeric)
 								{
-									strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+fieldValue;
+									strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+sign+"@v_"+_fieldName;
+									valueParms.Add(new SqlParameter("@v_"+_fieldName,fieldValue==""?0m:decimal.Parse(fieldValue,System.Globalization.CultureInfo.InvariantCulture)));
 								}
 								else
 								{
@@ -975,7 +997,9 @@ namespace SynoDex.DAL.Objects
 							//[__parameter__:user]
 							string p = q.Substring(q.IndexOf("[__parameter__:")+15);
 							p = p.Substring(0,p.IndexOf("]"));
-							q = q.Substring(0,q.IndexOf("["))+"'"+hb[p].ToString()+"'"+q.Substring(q.IndexOf("]")+1);
+							string autoParmName = "@a"+valueParms.Count.ToString();
+							q = q.Substring(0,q.IndexOf("["))+autoParmName+q.Substring(q.IndexOf("]")+1);
+							valueParms.Add(new SqlParameter(autoParmName,hb[p].ToString()));
 						}
 						strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+q;
 					}
@@ -1002,7 +1026,9 @@ namespace SynoDex.DAL.Objects
 						bool bIsNumeric = (rowHidden["valueType"].ToString()=="1");
 						if(bIsNumeric)
 						{
-							strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+hb[rowHidden["fieldname"].ToString()].ToString();
+							string hiddenValue = hb[rowHidden["fieldname"].ToString()].ToString();
+							strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+"@h_"+rowHidden["fieldname"].ToString();
+							valueParms.Add(new SqlParameter("@h_"+rowHidden["fieldname"].ToString(),hiddenValue==""?0m:decimal.Parse(hiddenValue,System.Globalization.CultureInfo.InvariantCulture)));
 						}
 						else
 						{
@@ -1527,7 +1553,14 @@ namespace SynoDex.DAL.Objects
 					cmd.Parameters["@value"].Value = datarow[row["fieldname"].ToString()].ToString();
 					cmd.Parameters.Add(new SqlParameter("@return",SqlDbType.VarChar)); 
 					cmd.Parameters["@return"].Direction = ParameterDirection.ReturnValue;
-					cmd.ExecuteNonQuery();
+					try
+					{
+						cmd.ExecuteNonQuery();
+					}
+					finally
+					{
+						conn.Close();
+					}
 					if(cmd.Parameters["@return"].Value.ToString()!="1")
 					{
 						string checkrserverrormsg="";
@@ -1809,7 +1842,14 @@ namespace SynoDex.DAL.Objects
 			cmd.Parameters["@isadd"].Value = isAdd;
 			cmd.Parameters.Add(new SqlParameter("@return",SqlDbType.VarChar)); 
 			cmd.Parameters["@return"].Direction = ParameterDirection.ReturnValue;
-			cmd.ExecuteNonQuery();
+			try
+			{
+				cmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				conn.Close();
+			}
 			if(cmd.Parameters["@return"].Value.ToString()!="1")
 			{
 				return false;

@@ -672,10 +672,10 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public int GetTableDetailByTableMainId(string billtype)
         {
-            // Returns 0 when the bill type has no construct row.
+            // Returns 0 when the bill type has no construct row or its detail table no tables row.
             DataTable dt = GetBillConstructInfo(billtype);
 
-            if (dt != null && dt.Rows.Count > 0)
+            if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["tabledetailid"] != DBNull.Value)
             {
                 return int.Parse(dt.Rows[0]["tabledetailid"].ToString());
             }

@@ -86,7 +86,8 @@ namespace SynoDex.DAL.Objects
         public decimal GetMeatRate()
         {
             // Counts each active, non-staple dish once (grouped by dish id) if at least one type
-            // '0' stuff of it is a product whose class belongs to the StuffClassMode mode.
+            // '0' stuff of it is a product in a meat class (attribute '01', as IsMeat and
+            // v_menumeat test) of the StuffClassMode mode.
             string cmdText = @" select count(*) from
                                 (
 
@@ -95,7 +96,7 @@ namespace SynoDex.DAL.Objects
                                  where a.id =  b.menuid and a.state = '1' and a.staple = '0'
                                  and b.type = '0' 
                                  and c.id = d.classid 
-                                 and c.classmodeid = e.setting and e.identifier = 'StuffClassMode'
+                                 and c.classmodeid = e.setting and e.identifier = 'StuffClassMode' and c.attribute = '01'
                                  and b.rawmaterialid  = d.code 
                                  group by a.id
                                  ) a ";
@@ -354,8 +355,9 @@ namespace SynoDex.DAL.Objects
                     }
                     j++;
                 }
-                // Prices 80, 60, 50, 40 give (60 + 50 + 40) / 3 = 50, using integer division.
-                meatAvgPrice = temp / (j - 1);
+                // Prices 80, 60, 50, 40 give (60 + 50 + 40) / 3 = 50, using integer division. With
+                // fewer than two dishes nothing is summed and the average is 0.
+                meatAvgPrice = temp / Math.Max(j - 1, 1);
 
 
 
@@ -371,7 +373,7 @@ namespace SynoDex.DAL.Objects
                     }
                     j++;
                 }
-                colAvgPrice = temp / (j - 1);
+                colAvgPrice = temp / Math.Max(j - 1, 1);
 
 
                 //卡经值各种情况取值

@@ -216,7 +216,7 @@ namespace SynoDex.DAL.Objects
                 //主料
                 string[] s;
                 string stuffs = menu.Stuffs;
-                s = stuffs.Split(',');
+                s = stuffs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if(s.Length > 0)
                 foreach (string ss in s)
                 {
@@ -225,7 +225,7 @@ namespace SynoDex.DAL.Objects
                 }
                 //辅料
                 string assistant = menu.Assistant;
-                s = assistant.Split(',');
+                s = assistant.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if(s.Length > 0)
                 foreach (string ss in s)
                 {
@@ -234,7 +234,7 @@ namespace SynoDex.DAL.Objects
                 }
                 //菜属性
                 string menuoption = menu.Menuoption;
-                s = menuoption.Split(',');
+                s = menuoption.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (s.Length > 0)
                     foreach (string ss in s)
                     {
@@ -487,7 +487,7 @@ namespace SynoDex.DAL.Objects
                 //主料
                 string[] s;
                 string stuffs = menu.Stuffs;
-                s = stuffs.Split(',');
+                s = stuffs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 sql = "";
                 if (s.Length > 0)
                     foreach (string ss in s)
@@ -497,7 +497,7 @@ namespace SynoDex.DAL.Objects
                     }
                 //辅料
                 string assistant = menu.Assistant;
-                s = assistant.Split(',');
+                s = assistant.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (s.Length > 0)
                  foreach (string ss in s)
                     {
@@ -506,7 +506,7 @@ namespace SynoDex.DAL.Objects
                     }
                 //菜属性
                 string menuoption = menu.Menuoption;
-                s = menuoption.Split(',');
+                s = menuoption.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (s.Length > 0)
                     foreach (string ss in s)
                     {

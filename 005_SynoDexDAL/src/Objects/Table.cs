@@ -1045,13 +1045,14 @@ namespace SynoDex.DAL.Objects
             string tableinfoId = "";
 
             DataTable dtInfo = GetTableInfoById(tableid);
-            if (dtInfo == null || dtInfo.Rows.Count == 0)
+            if (!isComplete && (dtInfo == null || dtInfo.Rows.Count == 0))
             {
-                // null is returned when the table has no open order, even when isComplete is true.
+                // null is returned when the table has no open order. A completed bill needs none:
+                // checkout deleted it.
                 return null;
             }
 
-            tableinfoId = dtInfo.Rows[0]["id"].ToString();
+            tableinfoId = isComplete ? "" : dtInfo.Rows[0]["id"].ToString();
             if (!isComplete)
             {
                 strSQL = " select a.id,a.pname as menuname,a.unit,b.optionstring,b.originalprice,b.realprice,b.number,b.state,b.largess,b.indexid,a.printto,b.pause,a.canabate,b.isalcohol from v_menu a,tableitem b,tableinfo c" +
@@ -1258,7 +1259,8 @@ namespace SynoDex.DAL.Objects
 
                 // Everything from here down to TranEnd is built into one SQL batch and run by a
                 // single ExecNonQuery, so every statement shares these parameters. The sale row
-                // reuses the order id (select a.id). Its total leaves out comped items.
+                // reuses the order id (select a.id). Its total leaves out comped items; an order
+                // with no billable line still gets its sale row, with totals of 0.
                 // rebatemoney is the full amount minus the rounded discounted amount, and comped
                 // lines count at full price on both sides, so they cancel out. Example with rebate
                 // 90 and two uncomped lines at 50, only one of them discountable: 100 - round(45 +
@@ -1272,8 +1274,8 @@ namespace SynoDex.DAL.Objects
                 //插入sale
                 strSQL = " insert into sale(id,tableid,intime,outtime,number,waiter,memo,total,paymoney,memberid,memberlevel,rebate,period,useridopen,useridcashier,printcounter,rebatemoney) " +
                     " select a.id,max(a.tableid),max(a.intime),getdate(),max(a.number),max(a.waiter),max(a.memo),isnull(sum(case when isnull(b.largess,'0') = '1' then 0 else b.realprice*b.number end),0) as total ," +
-                    "" + strPaymoney + ",@memberid,@level," + strRebate + ",max(period),max(useridopen),@userid,max(printcounter), sum(b.realprice*b.number) - round(isnull(sum(b.realprice*b.number * (case when c.canabate = '1' and isnull(b.largess,'0') <> '1' then 0.01 * " + strRebate + " else 1 end) ),0),0)  from tableinfo a left join tableitem b on a.id = b.id and b.state in ( select setting from setting where identifier = 'BillItemValidState' )  " +
-                    " inner join v_menu c on b.menuid = c.id " +
+                    "" + strPaymoney + ",@memberid,@level," + strRebate + ",max(period),max(useridopen),@userid,max(printcounter), isnull(sum(b.realprice*b.number),0) - round(isnull(sum(b.realprice*b.number * (case when c.canabate = '1' and isnull(b.largess,'0') <> '1' then 0.01 * " + strRebate + " else 1 end) ),0),0)  from tableinfo a left join tableitem b on a.id = b.id and b.state in ( select setting from setting where identifier = 'BillItemValidState' )  " +
+                    " left join v_menu c on b.menuid = c.id " +
                     " where a.tableid = @tableid and a.state = '" + ((int)Etableinfostate.LOCK).ToString() + @"'  group by a.id   " + TranError;
 
                 //会员进行操作
