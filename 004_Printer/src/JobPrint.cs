@@ -118,14 +118,13 @@ namespace Printer
             }
             thrad = (Thread)hbThread[hbPrintIdentity[printerId]];
 
-          Monitor.Enter(thrad);
-            
-            if (thrad.ThreadState != System.Threading.ThreadState.Running && thrad.ThreadState != System.Threading.ThreadState.Suspended && thrad.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+            lock (thrad)
             {
-                thrad.Start();
+                if (thrad.ThreadState != System.Threading.ThreadState.Running && thrad.ThreadState != System.Threading.ThreadState.Suspended && thrad.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+                {
+                    thrad.Start();
+                }
             }
-
-            Monitor.Exit(thrad);
         }
 
         /// <summary>
@@ -153,22 +152,25 @@ namespace Printer
         }
 
         private Thread errorThread;
+        /// <summary>
+        /// Creates and starts the retry thread under the retry list's lock, so that workers failing
+        /// at the same time start only one, and none while the old one is ending.
+        /// </summary>
         public void RunErrorRetryThread()
         {
-            if (errorThread == null)
+            lock (errorQueue)
             {
-                errorThread = new Thread(new ThreadStart(ThreadRunFunctionErrorRetry));
-                errorThread.Name = "ERROR RETRY THREAD !!!!!!";
+                if (errorThread == null)
+                {
+                    errorThread = new Thread(new ThreadStart(ThreadRunFunctionErrorRetry));
+                    errorThread.Name = "ERROR RETRY THREAD !!!!!!";
+                }
+
+                if (errorThread.ThreadState != System.Threading.ThreadState.Running && errorThread.ThreadState != System.Threading.ThreadState.Suspended && errorThread.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+                {
+                    errorThread.Start();
+                }
             }
-
-            Monitor.Enter(errorThread);
-
-            if (errorThread.ThreadState != System.Threading.ThreadState.Running && errorThread.ThreadState != System.Threading.ThreadState.Suspended && errorThread.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
-            {
-                errorThread.Start();
-            }
-
-            Monitor.Exit(errorThread);
         }
 
         /// <summary>
@@ -260,12 +262,19 @@ namespace Printer
 
                 System.Threading.Thread.Sleep(10000);
 
-                // After 12 passes in a row with an empty list (about 120 s) the thread ends.
-                // Clearing errorThread lets the next failure start a new one.
+                // After 12 passes in a row with an empty list (about 120 s) the thread ends, unless a
+                // job failed during the last sleep. Clearing errorThread under the list's lock lets
+                // the next failure start a new one.
                 if (emptyCount >= 12)
                 {
-                    errorThread = null;
-                    Thread.CurrentThread.Abort();
+                    lock (errorQueue)
+                    {
+                        if (errorQueue.Count == 0)
+                        {
+                            errorThread = null;
+                            Thread.CurrentThread.Abort();
+                        }
+                    }
                 }
             }
         }
@@ -277,27 +286,35 @@ namespace Printer
 
         /// <summary>
         /// A job of any type not listed leaves suc true and counts as printed. The printer is
-        /// looked up through Factory on every call.
+        /// looked up through Factory on every call. An exception from the lookup or from data of
+        /// the wrong type fails the job like a printer error, so the calling thread lives on.
         /// </summary>
         private bool ExecuteJob(string printerId, global::Printer.Printer.PrintObject printObject, bool ifErrorRetry)
         {
             bool suc = true;
 
-            if (printObject.Type == global::Printer.Printer.PrintType.BARCODE)
+            try
             {
-                suc = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
+                if (printObject.Type == global::Printer.Printer.PrintType.BARCODE)
+                {
+                    suc = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
+                }
+                else if (printObject.Type == global::Printer.Printer.PrintType.BILLLIST)
+                {
+                    suc = Factory.GetPrint(printerId).PrintBillList((BillList)printObject.Data);
+                }
+                else if (printObject.Type == global::Printer.Printer.PrintType.BILL)
+                {
+                    suc = Factory.GetPrint(printerId).PrintBill((Bill)printObject.Data);
+                }
+                else if (printObject.Type == global::Printer.Printer.PrintType.BILLORDER)
+                {
+                    suc = Factory.GetPrint(printerId).PrintOrder((BillOrder)printObject.Data);
+                }
             }
-            else if (printObject.Type == global::Printer.Printer.PrintType.BILLLIST)
+            catch (Exception)
             {
-                suc = Factory.GetPrint(printerId).PrintBillList((BillList)printObject.Data);
-            }
-            else if (printObject.Type == global::Printer.Printer.PrintType.BILL)
-            {
-                suc = Factory.GetPrint(printerId).PrintBill((Bill)printObject.Data);
-            }
-            else if (printObject.Type == global::Printer.Printer.PrintType.BILLORDER)
-            {
-                suc = Factory.GetPrint(printerId).PrintOrder((BillOrder)printObject.Data);
+                suc = false;
             }
 
             if (!suc)

@@ -48,7 +48,7 @@ namespace Printer
             {
                 EventLog.CreateEventSource(this.eventSourceName, "Application");
             }
-            EventLog.WriteEntry(this.eventSourceName, message, EventLogEntryType.Information);
+            EventLog.WriteEntry(this.eventSourceName, message, this.eventLogType);
         }
     }
 }

@@ -18,11 +18,11 @@ namespace Printer
         /// <param name="menuStr">菜单</param>
         public static void PrintBillOrder(string fromName, string menuStr)
         {
-            // Any failure while parsing or grouping is only logged below, so no slip is queued and
-            // the caller gets no result.
+            // Any failure while parsing or grouping is logged below and thrown on to the caller,
+            // and no slip is queued. Empty records, such as after a trailing '#', are skipped.
             try
             {
-                string[] menus = menuStr.Split(new[] {'#'});
+                string[] menus = menuStr.Split(new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
                 string printlocal, menuname, unit, top, money;
                 string[] arr;
                 string printname = "";
@@ -31,7 +31,7 @@ namespace Printer
                 {
                     // Each '#' record needs at least seven '|' fields: [1] name, [2] unit, [3]
                     // times [4] gives the line total, [5] must be "1" to print, [6] is the printer
-                    // key. An empty or short record throws.
+                    // key. A short record throws.
                     arr = menu.Split(new[] {'|'});
                     printlocal = arr[5];
                     //当premenu为“是”时进行账单打印
@@ -68,6 +68,7 @@ namespace Printer
             catch (Exception ex)
             {
                 Log.GetLog().LogEvent("Error:" + ex.Message);
+                throw;
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using ECookBookStandard;
 using IECookBook;
 using Printer;
@@ -18,7 +19,8 @@ namespace ECookBook.Tests
                 Assert.True(SynoDex.DAL.Factory.GetSetting().SaveSetting("HotelName", "悦来酒家"));
                 IBusiness business = new DirectPrint();
 
-                business.Order("A01", "1", "w01", "4", "1|宫保鸡丁(A0012:微辣)|份|28|2|1|11#2|鱼香肉丝|份|22.5|1|1|12#3|米饭|碗|2|3|1|11#4|茶位|位|3|4|0|12");
+                // The trailing '#' leaves an empty record, which is skipped.
+                business.Order("A01", "1", "w01", "4", "1|宫保鸡丁(A0012:微辣)|份|28|2|1|11#2|鱼香肉丝|份|22.5|1|1|12#3|米饭|碗|2|3|1|11#4|茶位|位|3|4|0|12#");
                 JobPrint.GetSingleInstance().WaitUntilSent();
 
                 string slip = kitchen.Received("【A01】");
@@ -38,14 +40,14 @@ namespace ECookBook.Tests
         }
 
         [Fact]
-        public void ARecordTooShortToParsePrintsNothing()
+        public void ARecordTooShortToParseFailsTheOrderAndPrintsNothing()
         {
             using (PrinterStandIn kitchen = new PrinterStandIn())
             {
                 LibDalDatabase.Create("insert into printer values (21, 'GP5890X3', '" + kitchen.Address + "');");
                 IBusiness business = new DirectPrint();
 
-                business.Order("A02", "1", "w01", "2", "1|宫保鸡丁|份|28|2|1|21#2|米饭|碗");
+                Assert.ThrowsAny<Exception>(() => business.Order("A02", "1", "w01", "2", "1|宫保鸡丁|份|28|2|1|21#2|米饭|碗"));
                 JobPrint.GetSingleInstance().WaitUntilSent();
 
                 Assert.Equal("", kitchen.Received("宫保鸡丁"));

@@ -81,6 +81,22 @@ namespace ECookBook.Tests
         }
 
         [Fact]
+        public void AJobWhoseDataDoesNotFitItsTypeFailsAndThePrinterPrintsTheNextJob()
+        {
+            using (PrinterStandIn printer = new PrinterStandIn())
+            {
+                LibDalDatabase.Create("insert into printer values (541, 'GP5890X3', '" + printer.Address + "');");
+
+                AddJob("541", PrintType.BARCODE, new BillOrder("悦来酒家", "A07", Items()));
+                JobPrint.GetSingleInstance().WaitUntilSent();
+                AddJob("541", PrintType.BILLORDER, new BillOrder("悦来酒家", "A08", Items()));
+                JobPrint.GetSingleInstance().WaitUntilSent();
+
+                Assert.Contains("【A08】", printer.Received("【A08】"));
+            }
+        }
+
+        [Fact]
         public void AJobForAPrinterNotListeningIsRetriedAndPrintsOnceItListens()
         {
             int port;

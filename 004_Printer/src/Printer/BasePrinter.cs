@@ -113,8 +113,8 @@ namespace Printer.Printer
         }
         /// <summary>
         /// The socket is closed and dropped only while the state is NORMAL, so the next
-        /// ConntectPrinter builds a fresh one. The state always ends as DISCONNECT, even if closing
-        /// throws.
+        /// ConntectPrinter builds a fresh one, also when the link had already dropped and the
+        /// disconnect throws. The state always ends as DISCONNECT.
         /// </summary>
         public void DisconnectPrinter()
         {
@@ -122,9 +122,15 @@ namespace Printer.Printer
             {
                 if (printerState == PrinterState.NORMAL)
                 {
-                    clientSocket.Disconnect(true);
-                    clientSocket.Close();
-                    clientSocket = null;
+                    try
+                    {
+                        clientSocket.Disconnect(true);
+                    }
+                    finally
+                    {
+                        clientSocket.Close();
+                        clientSocket = null;
+                    }
                 }
             }
             catch 

@@ -70,7 +70,7 @@ namespace Printer.Printer
                 var f = clientSocket.LingerState.Enabled == false;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 0x49};
+                byte[] begin = new byte[] {0x1B, 0x61, 49};
                 clientSocket.Send(begin);
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
@@ -298,7 +298,7 @@ namespace Printer.Printer
                 var f = clientSocket.LingerState.Enabled == false;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 0x49};
+                byte[] begin = new byte[] {0x1B, 0x61, 49};
                 clientSocket.Send(begin);
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
@@ -431,7 +431,7 @@ namespace Printer.Printer
                 bool b = clientSocket.LingerState.Enabled == false;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 0x49};
+                byte[] begin = new byte[] {0x1B, 0x61, 49};
                 clientSocket.Send(begin);
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
