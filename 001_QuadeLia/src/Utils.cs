@@ -26,9 +26,10 @@ namespace QuadeLia
 		{
 			Image img;
 			img = null;
+			System.Drawing.Graphics g = null;
 			try
 			{
-				System.Drawing.Graphics g = control.CreateGraphics();
+				g = control.CreateGraphics();
 
 				img = new Bitmap(control.Width, control.Height);
 
@@ -45,6 +46,11 @@ namespace QuadeLia
 				// Any failure, such as a zero-sized control or a bad path, returns false instead
 				// of throwing.
 				return false;
+			}
+			finally
+			{
+				if (g != null) g.Dispose();
+				if (img != null) img.Dispose();
 			}
 		}
 
@@ -164,6 +170,7 @@ namespace QuadeLia
 
 			// The whole source image is stretched to fill rect.
 			g.DrawImage(image, rect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttributes);
+			imageAttributes.Dispose();
 		}
 
 
@@ -174,7 +181,10 @@ namespace QuadeLia
 
 		public static void DrawColor(Graphics g, Color color, Rectangle rect)
 		{
-			g.FillRectangle(new SolidBrush(color), rect);
+			using (SolidBrush brush = new SolidBrush(color))
+			{
+				g.FillRectangle(brush, rect);
+			}
 		}
 
 		public static XmlElement[] GetOnlyChildElementsByTagName(XmlElement parent, string tag)
@@ -273,6 +283,8 @@ namespace QuadeLia
 				colorB = ! colorB;
 				x += squareSize;				
 			}
+			white.Dispose();
+			lightGray.Dispose();
 		}
 	}
 }
