@@ -42,8 +42,8 @@ namespace IECookBook
                         break;
                     }
                     // A single segment with no prefix counts as option A. The prefixed checks run
-                    // first, so a lone "A0012:pork" still yields "pork".
-                    if (_type.ToUpper() == "A" && allType.Length == 1)
+                    // first, so a lone "A0012:pork" still yields "pork"; a lone B or C segment is not A.
+                    if (_type.ToUpper() == "A" && allType.Length == 1 && !(a.StartsWith("B", StringComparison.InvariantCultureIgnoreCase) && a.IndexOf(":") == 5) && !a.StartsWith("C:", StringComparison.InvariantCultureIgnoreCase))
                     {
                         retString = a;
                         break;
