@@ -556,6 +556,7 @@ namespace SynoDex.DAL.Objects
 			}
 			catch(Exception ex)
 			{
+				errorMsg=ex.Message;
 				return false;
 			}
 		}

@@ -342,12 +342,12 @@ namespace SynoDex.DAL.Objects
         /// </summary>
         /// <param name="menuid">菜谱编码</param>
         /// <returns></returns>
-        public int GetMenuPriceById(short menuid)
+        public decimal GetMenuPriceById(short menuid)
         {
             DataTable dt = GetMenuById(menuid);
             if (dt.Rows.Count > 0)
             {
-                return (int)double.Parse(dt.Rows[0]["price"].ToString());
+                return decimal.Parse(dt.Rows[0]["price"].ToString());
             }
             return 0;
         }

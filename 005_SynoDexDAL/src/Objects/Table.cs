@@ -1512,12 +1512,12 @@ namespace SynoDex.DAL.Objects
         public DataTable GetCombinationAvailability(string tableid)
         {
             string strSQL;
-            // Candidates are other tables whose order is LOCK, sorted by desk class and display
-            // order.
+            // Candidates are other tables whose order is LOCK, with or without lines, sorted by
+            // desk class and display order.
             strSQL = " select * from " +
                             "  (  select a.optioncode,a.optionname,a.reserve1,a.orderid,isnull(b.state,'9') as state,b.total from systemoption a left join  " +
                             "  (  select a.id,max(tableid) as tableid,max(datetm) as datetm, max(period) as period,isnull(sum(b.realprice*b.number),0) as total,max(a.state) as state from tableinfo a left join tableitem b  " +
-                            "  on a.id = b.id and a.state <> '" + (int)Etableinfostate.CONSUME + "' where b.state not in ('" + ((int)Emenuitemstate.DELETE).ToString() + "','" + ((int)Emenuitemstate.CANCEL).ToString() + "') group by a.id ) b on a.optioncode = b.tableid " +
+                            "  on a.id = b.id and a.state <> '" + (int)Etableinfostate.CONSUME + "' and b.state not in ('" + ((int)Emenuitemstate.DELETE).ToString() + "','" + ((int)Emenuitemstate.CANCEL).ToString() + "') group by a.id ) b on a.optioncode = b.tableid " +
                             "  where a.optionid = " + (int)Eoption.TABLE + "  " +
                             "  ) a where state = '" + (int)Etableinfostate.LOCK + "' and optioncode <> @tableid order by a.reserve1,a.orderid ";
             return DtQuery(strSQL, new[] { Param("@tableid", tableid) });
