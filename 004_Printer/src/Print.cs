@@ -18,8 +18,9 @@ namespace Printer
         /// <param name="menuStr">菜单</param>
         public static void PrintBillOrder(string fromName, string menuStr)
         {
-            // Any failure while parsing or grouping is logged below and thrown on to the caller,
-            // and no slip is queued. Empty records, such as after a trailing '#', are skipped.
+            // Any failure is logged below and thrown on to the caller; a record that fails to parse
+            // stops the order before any slip is queued. Empty records, such as after a trailing
+            // '#', are skipped.
             try
             {
                 string[] menus = menuStr.Split(new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
