@@ -483,7 +483,7 @@ namespace SynoDex.DAL.Objects
 										if(bIsNumeric)
 										{
 											_fieldValuesForCommand=sign+"@v_"+_fieldName;
-											valueParms.Add(new SqlParameter("@v_"+_fieldName,fieldValue==""?0m:decimal.Parse(fieldValue,System.Globalization.CultureInfo.InvariantCulture)));
+											valueParms.Add(new SqlParameter("@v_"+_fieldName,NumericValue(fieldValue)));
 										}
 										else
 										{
@@ -947,7 +947,7 @@ namespace SynoDex.DAL.Objects
 								if(bIsNumeric)
 								{
 									strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+sign+"@v_"+_fieldName;
-									valueParms.Add(new SqlParameter("@v_"+_fieldName,fieldValue==""?0m:decimal.Parse(fieldValue,System.Globalization.CultureInfo.InvariantCulture)));
+									valueParms.Add(new SqlParameter("@v_"+_fieldName,NumericValue(fieldValue)));
 								}
 								else
 								{
@@ -1027,9 +1027,8 @@ namespace SynoDex.DAL.Objects
 						bool bIsNumeric = (rowHidden["valueType"].ToString()=="1");
 						if(bIsNumeric)
 						{
-							string hiddenValue = hb[rowHidden["fieldname"].ToString()].ToString();
 							strFieldValuesInsert=strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+"@h_"+rowHidden["fieldname"].ToString();
-							valueParms.Add(new SqlParameter("@h_"+rowHidden["fieldname"].ToString(),hiddenValue==""?0m:decimal.Parse(hiddenValue,System.Globalization.CultureInfo.InvariantCulture)));
+							valueParms.Add(new SqlParameter("@h_"+rowHidden["fieldname"].ToString(),NumericValue(hb[rowHidden["fieldname"].ToString()].ToString())));
 						}
 						else
 						{
@@ -1626,6 +1625,15 @@ namespace SynoDex.DAL.Objects
 				i++;
 			}
 			return where;
+		}
+
+		/// <summary>
+		/// The value of a numeric field for its parameter, read as a SQL literal is (invariant
+		/// culture); a blank field counts as 0.
+		/// </summary>
+		private static decimal NumericValue(string value)
+		{
+			return value==""?0m:decimal.Parse(value,System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
