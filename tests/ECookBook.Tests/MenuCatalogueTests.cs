@@ -50,7 +50,8 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
         {
             Menu menu = Factory.GetMenu();
             Assert.Equal(new[] { "2", "1", "3" }, Col(menu.GetMenuByClass(1), "id"));
-            Assert.Equal(new[] { "2", "1", "4", "3" }, Col(menu.GetMenuByClassMode(10001), "id"));
+            // Dishes 1 and 4 tie (commend 0, orderid 1 in their classes), so either may come first.
+            Assert.Contains(string.Join(",", Col(menu.GetMenuByClassMode(10001), "id")), new[] { "2,1,4,3", "2,4,1,3" });
             Assert.Equal(new[] { "2" }, Col(menu.GetMenuByKey("cb"), "id"));
             Assert.Equal(new[] { "2", "3" }, Col(menu.GetMenuByKey("白菜"), "id"));
         }
@@ -239,7 +240,7 @@ insert into systemmenu values ('01','系统','0','','','','1',1),('0101','用户
             Assert.True(menuClass.ChangeMenuState("1", "2", false));
             Assert.Equal(new[] { "1", "0", "1" }, Col(menuClass.GetMenuByClassId("1"), "state"));
             Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetMenuByClass(1), "id"));
-            Assert.Equal(new[] { "1", "4", "3" }, Col(Factory.GetMenu().GetMenuByClassMode(10001), "id"));
+            Assert.Contains(string.Join(",", Col(Factory.GetMenu().GetMenuByClassMode(10001), "id")), new[] { "1,4,3", "4,1,3" });
             Assert.Equal(new[] { "1", "3" }, Col(Factory.GetMenu().GetDeviceMenuByClassId(1), "id"));
             Assert.True(menuClass.ChangeAlcoholState("D01", false));
             Assert.Equal(new[] { "02", "01" }, Col(menuClass.GetAlcohol(""), "isshowpad"));
