@@ -77,20 +77,20 @@ namespace SynoDex.DAL
 		///<summary>
 		///表mytest的访问对象
 		///</summary>
-		private static CommonAuto myttest;
+		private static CommonAuto mytest;
 		/// <summary>
 		/// 公用部分，获取表管理对象
 		/// </summary>
 		/// <returns>CommonAuto</returns>
 		public static CommonAuto GetMytest()
 		{
-			if (myttest == null)
+			if (mytest == null)
 			{
 				// This object is bound to the fixed name "mytest" and is kept apart from the
 				// per-id cache in commonAutos.
-				myttest = new CommonAuto("mytest");
+				mytest = new CommonAuto("mytest");
 			}
-			return myttest;
+			return mytest;
 		}
 
 		/// <summary>

@@ -141,11 +141,11 @@ namespace SynoDex.DAL
                         cmd.Parameters.Add(para);
 					}
 				}
-				System.Data.SqlClient.SqlDataAdapter dsMain = new System.Data.SqlClient.SqlDataAdapter(cmd);
-				System.Data.DataSet dspara = new DataSet();
+				System.Data.SqlClient.SqlDataAdapter adapter = new System.Data.SqlClient.SqlDataAdapter(cmd);
+				System.Data.DataSet ds = new DataSet();
 				// Fill opens a closed connection itself and closes it again afterwards.
-				dsMain.Fill(dspara);
-				return dspara;
+				adapter.Fill(ds);
+				return ds;
 			}
 			finally
 			{

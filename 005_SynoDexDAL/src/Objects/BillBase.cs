@@ -441,15 +441,15 @@ namespace SynoDex.DAL.Objects
         public DataSet GetProductByKey(string key)
         {
             key = key.Trim();
-            Regex isnum = new Regex("^[0-9]{1,}$");
-            Regex IsChina = new Regex("[一-龥]+");
+            Regex digitsRegex = new Regex("^[0-9]{1,}$");
+            Regex chineseRegex = new Regex("[一-龥]+");
             string sql = "";
             // An all-digit key such as "1203" searches code. Text with Chinese characters (U+4E00
             // to U+9FA5) searches the name only, and anything else also matches shortname. Each
             // search returns at most 10 rows, numbered by name, with label and value fields.
-            if (!isnum.IsMatch(key))
+            if (!digitsRegex.IsMatch(key))
             {
-                if (IsChina.IsMatch(key))
+                if (chineseRegex.IsMatch(key))
                 {
                     sql = " select top 10 row_number() over(order by pname) as id,pname  as label,code as value,stockprice as price,classname,unitname from v_product where pname like '%' + @key + '%'  ";
                 }

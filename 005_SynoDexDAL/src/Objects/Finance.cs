@@ -50,8 +50,8 @@ namespace SynoDex.DAL.Objects
         public bool SaveCashPay(string date, string cashierId, string financeId, System.Collections.Hashtable hb)
         {
             string tsql = "";
-            string existsTmp = "";
-            bool isExits = false;
+            string existsSql = "";
+            bool exists = false;
             int index = 0;
             List<SqlParameter> paras = new List<SqlParameter>();
             paras.Add(new SqlParameter("@date", date ?? ""));
@@ -59,13 +59,13 @@ namespace SynoDex.DAL.Objects
             paras.Add(new SqlParameter("@finance", financeId ?? ""));
             foreach (System.Collections.DictionaryEntry de in hb)
             {
-                existsTmp = " select count(*) from CashRecord where convert(varchar(10),billdate,120) = @date "
+                existsSql = " select count(*) from CashRecord where convert(varchar(10),billdate,120) = @date "
                + "  and cashieruser = @cashier and paystyle = @paystyle ";
-                isExits = (ScalarQuery(existsTmp, new SqlParameter[] { new SqlParameter("@date", date ?? ""), new SqlParameter("@cashier", cashierId ?? ""), new SqlParameter("@paystyle", de.Key.ToString()) }).ToString() == "0") ? false : true;
+                exists = ScalarQuery(existsSql, new SqlParameter[] { new SqlParameter("@date", date ?? ""), new SqlParameter("@cashier", cashierId ?? ""), new SqlParameter("@paystyle", de.Key.ToString()) }).ToString() != "0";
                 string styleName = "@paystyle" + index;
                 string numberName = "@paynumber" + index;
                 index++;
-                if (isExits)//修改
+                if (exists)//修改
                 {
                     if (double.Parse(de.Value.ToString()) == 0)
                     {
@@ -137,8 +137,8 @@ namespace SynoDex.DAL.Objects
         public bool SaveSupplyRecord(string date, string cashierId, string financeId, System.Collections.Hashtable hb)
         {
             string tsql = "";
-            string existsTmp = "";
-            bool isExits = false;
+            string existsSql = "";
+            bool exists = false;
             int index = 0;
             List<SqlParameter> paras = new List<SqlParameter>();
             paras.Add(new SqlParameter("@date", date ?? ""));
@@ -146,13 +146,13 @@ namespace SynoDex.DAL.Objects
             paras.Add(new SqlParameter("@finance", financeId ?? ""));
             foreach (System.Collections.DictionaryEntry de in hb)
             {
-                existsTmp = " select count(*) from CashRecord where convert(varchar(10),billdate,120) = @date "
+                existsSql = " select count(*) from CashRecord where convert(varchar(10),billdate,120) = @date "
                + "  and cashieruser = @cashier and paystyle = @paystyle ";
-                isExits = (ScalarQuery(existsTmp, new SqlParameter[] { new SqlParameter("@date", date ?? ""), new SqlParameter("@cashier", cashierId ?? ""), new SqlParameter("@paystyle", de.Key.ToString()) }).ToString() == "0") ? false : true;
+                exists = ScalarQuery(existsSql, new SqlParameter[] { new SqlParameter("@date", date ?? ""), new SqlParameter("@cashier", cashierId ?? ""), new SqlParameter("@paystyle", de.Key.ToString()) }).ToString() != "0";
                 string styleName = "@paystyle" + index;
                 string numberName = "@paynumber" + index;
                 index++;
-                if (isExits)//修改
+                if (exists)//修改
                 {
                     if (double.Parse(de.Value.ToString()) == 0)
                     {

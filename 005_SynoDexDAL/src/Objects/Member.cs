@@ -22,11 +22,11 @@ namespace SynoDex.DAL.Objects
 			key = key.Trim();
 			// A key of all digits searches mobile. Otherwise any character in the CJK range
 			// searches name, and anything else searches shortname. Digits are checked first.
-			System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex(@"^[0-9]{1,}$");
-			System.Text.RegularExpressions.Regex reg2 = new System.Text.RegularExpressions.Regex(@"[一-龥]+");
+			System.Text.RegularExpressions.Regex digitsRegex = new System.Text.RegularExpressions.Regex(@"^[0-9]{1,}$");
+			System.Text.RegularExpressions.Regex chineseRegex = new System.Text.RegularExpressions.Regex(@"[一-龥]+");
 			 
 			string sql = "";
-			if(reg1.IsMatch(key))
+			if(digitsRegex.IsMatch(key))
 			{
 				// The key sits inside a LIKE pattern, so % or _ in it act as wildcards. Partial
 				// numbers can match several members.
@@ -34,7 +34,7 @@ namespace SynoDex.DAL.Objects
 			}
 			else
 			{
-				if(reg2.IsMatch(key))
+				if(chineseRegex.IsMatch(key))
 				{
 					sql = " select a.*,b.optionname,b.reserve1 from member a,systemoption b where a.level = b.optioncode and b.optionid = "+((int)Eoption.MEMBERLEVEL).ToString()+" and name like '%'+@key+'%' order by a.id ";
 				}
