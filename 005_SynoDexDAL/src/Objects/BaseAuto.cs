@@ -325,7 +325,7 @@ namespace SynoDex.DAL.Objects
 				string strSql=" update "+this._tableName+" set ";
 				string strFieldValues = "";
 				ArrayList strSqlList = new ArrayList();
-				ArrayList strProcNames = new ArrayList();
+				ArrayList binaryParmNames = new ArrayList();
 				ArrayList valueParms = new ArrayList();
 				ArrayList subParms = new ArrayList();
 				foreach(DataRow row in dt.Rows)
@@ -469,12 +469,12 @@ namespace SynoDex.DAL.Objects
 										}
 										if(cmd.Parameters["@return"].Value.ToString()!="1")
 										{
-											string checkrserverrormsg="";
+											string checkServerErrorMsg="";
 											if(row["checkfunctionatservererror"] != DBNull.Value)
 											{
-												checkrserverrormsg = row["checkfunctionatservererror"].ToString();
+												checkServerErrorMsg = row["checkfunctionatservererror"].ToString();
 											}
-											errorMsg = row["ZhName"].ToString()+"错误！"+checkrserverrormsg;
+											errorMsg = row["ZhName"].ToString()+"错误！"+checkServerErrorMsg;
 											return false;
 										}										
 									}
@@ -508,7 +508,7 @@ namespace SynoDex.DAL.Objects
 										//获取参数名
 										_fieldValuesForCommand = _fieldValuesForCommand+(_fieldValuesForCommand!=""?",":"")+"@"+_fieldName;
 										//获取参数
-										strProcNames.Add("@"+_fieldName);
+										binaryParmNames.Add("@"+_fieldName);
 									}
 									else
 									{
@@ -527,14 +527,14 @@ namespace SynoDex.DAL.Objects
 				}
 
 				SqlParameter[] parms=null;
-				if(strProcNames.Count>0 || valueParms.Count>0)
+				if(binaryParmNames.Count>0 || valueParms.Count>0)
 				{
 					ArrayList parmList = new ArrayList(valueParms);
-					for(int i =0;i<strProcNames.Count;i++)
+					for(int i =0;i<binaryParmNames.Count;i++)
 					{
 						SqlParameter parm = new SqlParameter();
-						parm.ParameterName = strProcNames[i].ToString();
-						parm.Value = hb[strProcNames[i].ToString().Substring(1)];
+						parm.ParameterName = binaryParmNames[i].ToString();
+						parm.Value = hb[binaryParmNames[i].ToString().Substring(1)];
 						parmList.Add(parm);
 					}
 					parms = (SqlParameter[])parmList.ToArray(typeof(SqlParameter));
@@ -608,10 +608,8 @@ namespace SynoDex.DAL.Objects
 		/// <returns></returns>
 		public bool InvokeCheck(string functionName,int optionid,int id,string fieldName,Hashtable hb  ,out string msg)
 		{
-			string functionNameA = functionName;	
-
 			//typename
-			string[] s = functionNameA.Split('.');
+			string[] s = functionName.Split('.');
 			string typeName = "";
 			string methodName="";
 			for(int i=0;i<s.Length-1;i++)
@@ -645,10 +643,8 @@ namespace SynoDex.DAL.Objects
 		/// <returns></returns>
 		public bool InvokeCheckSave(string functionName,int optionid,int id,Hashtable hb  ,out string msg)
 		{
-			string functionNameA = functionName;	
-
 			//typename
-			string[] s = functionNameA.Split('.');
+			string[] s = functionName.Split('.');
 			string typeName = "";
 			string methodName="";
 			for(int i=0;i<s.Length-1;i++)
@@ -682,10 +678,8 @@ namespace SynoDex.DAL.Objects
 		/// <returns></returns>
 		public bool InvokeUpdateHook(string functionName,int optionid,int id,Hashtable hb ,DataRow oldrow,string userid,out string msg)
 		{
-			string functionNameA = functionName;	
-
 			//typename
-			string[] s = functionNameA.Split('.');
+			string[] s = functionName.Split('.');
 			string typeName = "";
 			string methodName="";
 			for(int i=0;i<s.Length-1;i++)
@@ -736,10 +730,8 @@ namespace SynoDex.DAL.Objects
 		/// <returns></returns>
 		public bool InvokeCheckReadonly(string functionName,int optionid,int id,out string msg)
 		{
-			string functionNameA = functionName;	
-
 			//typename
-			string[] s = functionNameA.Split('.');
+			string[] s = functionName.Split('.');
 			string typeName = "";
 			string methodName="";
 			for(int i=0;i<s.Length-1;i++)
@@ -792,7 +784,7 @@ namespace SynoDex.DAL.Objects
 				ArrayList strSqlList = new ArrayList();
 				string strFieldInsert =  this.InsertOptionId(optionId) ? "optionid" : "";
 				string strFieldValuesInsert = this.InsertOptionId(optionId) ? optionId.ToString() : "";
-				ArrayList strProcNames = new ArrayList();
+				ArrayList binaryParmNames = new ArrayList();
 				ArrayList valueParms = new ArrayList();
 				ArrayList subParms = new ArrayList();
 
@@ -932,13 +924,13 @@ namespace SynoDex.DAL.Objects
 								}
 								if(cmd.Parameters["@return"].Value.ToString()!="1")
 								{
-									string checkrserverrormsg="";
+									string checkServerErrorMsg="";
 									if(row["checkfunctionatservererror"] != DBNull.Value)
 									{
-										checkrserverrormsg = row["checkfunctionatservererror"].ToString();
+										checkServerErrorMsg = row["checkfunctionatservererror"].ToString();
 									}
 									newId="";
-									errorMsg = row["ZhName"].ToString()+"错误！"+checkrserverrormsg;
+									errorMsg = row["ZhName"].ToString()+"错误！"+checkServerErrorMsg;
 									return false;
 								}										
 							}
@@ -973,7 +965,7 @@ namespace SynoDex.DAL.Objects
 								//获取参数名
 								strFieldValuesInsert = strFieldValuesInsert+(strFieldValuesInsert!=""?",":"")+"@"+_fieldName;
 								//获取参数
-								strProcNames.Add("@"+_fieldName);
+								binaryParmNames.Add("@"+_fieldName);
 							}
 						}
 					}
@@ -1045,16 +1037,16 @@ namespace SynoDex.DAL.Objects
 				}
 
 				SqlParameter[] parms=null;
-				if(strProcNames.Count>0 || valueParms.Count>0)
+				if(binaryParmNames.Count>0 || valueParms.Count>0)
 				{
 					ArrayList parmList = new ArrayList(valueParms);
-					for(int i =0;i<strProcNames.Count;i++)
+					for(int i =0;i<binaryParmNames.Count;i++)
 					{
 						SqlParameter parm = new SqlParameter();
-						parm.ParameterName = strProcNames[i].ToString();
-						if(hb.ContainsKey(strProcNames[i].ToString().Substring(1)))
+						parm.ParameterName = binaryParmNames[i].ToString();
+						if(hb.ContainsKey(binaryParmNames[i].ToString().Substring(1)))
 						{
-							parm.Value = hb[strProcNames[i].ToString().Substring(1)];
+							parm.Value = hb[binaryParmNames[i].ToString().Substring(1)];
 						}
 						parmList.Add(parm);
 					}
@@ -1069,7 +1061,7 @@ namespace SynoDex.DAL.Objects
 				strSql="";
 				for(int i=0;i<strSqlList.Count;i++)
 				{
-					strSql+=strSqlList[i].ToString().Replace("@newid",newId.ToString());
+					strSql+=strSqlList[i].ToString().Replace("@newid",newId);
 				}
 				if(strSql!="")
 				{
@@ -1563,12 +1555,12 @@ namespace SynoDex.DAL.Objects
 					}
 					if(cmd.Parameters["@return"].Value.ToString()!="1")
 					{
-						string checkrserverrormsg="";
+						string checkServerErrorMsg="";
 						if(row["CheckFunctionAtServerErrorDelete"] != DBNull.Value)
 						{
-							checkrserverrormsg = row["CheckFunctionAtServerErrorDelete"].ToString();
+							checkServerErrorMsg = row["CheckFunctionAtServerErrorDelete"].ToString();
 						}
-						errorMsg = row["ZhName"].ToString()+"错误！"+checkrserverrormsg;
+						errorMsg = row["ZhName"].ToString()+"错误！"+checkServerErrorMsg;
 						return false;
 					}										
 				}
@@ -1628,8 +1620,8 @@ namespace SynoDex.DAL.Objects
 		}
 
 		/// <summary>
-		/// The value of a numeric field for its parameter, read as a SQL literal is (invariant
-		/// culture); a blank field counts as 0.
+		/// The value of a numeric field for its parameter, read the way a SQL literal is read
+		/// (invariant culture); a blank field counts as 0.
 		/// </summary>
 		private static decimal NumericValue(string value)
 		{
@@ -1846,7 +1838,6 @@ namespace SynoDex.DAL.Objects
 			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.Parameters.Add(new SqlParameter("@id",SqlDbType.Int));
 			cmd.Parameters["@id"].Value = id;
-			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.Parameters.Add(new SqlParameter("@isadd",SqlDbType.VarChar));
 			cmd.Parameters["@isadd"].Value = isAdd;
 			cmd.Parameters.Add(new SqlParameter("@return",SqlDbType.VarChar)); 

@@ -416,7 +416,7 @@ namespace SynoDex.DAL.Objects
                               (convert(int,reserve2)-round(convert(int,reserve2)*" + meatRate + @",0))*" + colePrice + @"
                               as m, 
                               convert(int,reserve2) as p
-                              from systemoption where optionid = " + 19 + @" 
+                              from systemoption where optionid = " + (int)Eoption.PEOPLENUMBER + @" 
                              ) a  ";
 
             int value;
@@ -463,14 +463,14 @@ namespace SynoDex.DAL.Objects
                 o = this.ScalarQuery(cmd, new SqlParameter[0]);
                 if (o == System.DBNull.Value)
                 {
-                    cmd = @" select max(convert(int,reserve2)) from systemoption where optionid = " + 19 + @"
+                    cmd = @" select max(convert(int,reserve2)) from systemoption where optionid = " + (int)Eoption.PEOPLENUMBER + @"
                     and reserve1 = '" + (people) + @"' ";
                     o = this.ScalarQuery(cmd, new SqlParameter[0]);
                     if (o == System.DBNull.Value)
                     {
                         //如果就餐人数未找到，则取就餐人数最高的菜品数
-                        cmd = @" select max(convert(int,reserve2)) from systemoption where optionid = " + 19 + @"
-                        and reserve1 in ( select max(convert(int,reserve1)) from systemoption where optionid = " + 19 + @" ) ";
+                        cmd = @" select max(convert(int,reserve2)) from systemoption where optionid = " + (int)Eoption.PEOPLENUMBER + @"
+                        and reserve1 in ( select max(convert(int,reserve1)) from systemoption where optionid = " + (int)Eoption.PEOPLENUMBER + @" ) ";
                         o = this.ScalarQuery(cmd, new SqlParameter[0]);
                         // The last fallback truncates: 7 people give 8, from 8.4.
                         if (o == System.DBNull.Value)

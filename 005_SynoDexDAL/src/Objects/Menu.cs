@@ -81,9 +81,9 @@ namespace SynoDex.DAL.Objects
                 condition = " and a.id = @id";
                 param.Add(new SqlParameter("@id", values[0].ToString()));
             }
-            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode and b.optionid  = " + 1.ToString()
-                       + " left join systemoption c on a.printto = c.optioncode and c.optionid = " + 5.ToString()
-                       + " left join systemoption d on a.container = d.optioncode and d.optionid = " + 17.ToString()
+            string sql = " select a.*,b.optionname as tastename,c.optionname as printername,d.optionname as containername from menu a left join systemoption b on a.taste = b.optioncode and b.optionid  = " + ((int)Eoption.TASTE).ToString()
+                       + " left join systemoption c on a.printto = c.optioncode and c.optionid = " + ((int)Eoption.PRINTER).ToString()
+                       + " left join systemoption d on a.container = d.optioncode and d.optionid = " + ((int)Eoption.CONTAINER).ToString()
                        + " where 1 = 1 " + condition  + " order by orderid ";
             return DtQuery(sql, param.ToArray());
         }
@@ -298,7 +298,7 @@ namespace SynoDex.DAL.Objects
         public DataTable GetMenuOption(int id)
         {
             string sql = " select c.optioncode,c.optionname from menu a,MenuOption b ,systemoption c where "
-                       + " a.id = b.menuid and b.optionid = c.optioncode and c.optionid = '" + 11.ToString() + "'  and a.id = " + id.ToString()
+                       + " a.id = b.menuid and b.optionid = c.optioncode and c.optionid = '" + ((int)Eoption.OPTION).ToString() + "'  and a.id = " + id.ToString()
                        + " order by b.id ";
             return DtQuery(sql, new SqlParameter[] { });
         }

@@ -13,7 +13,7 @@ namespace SynoDex.DAL.Objects
         /// <summary>
         /// Table orders live in tableinfo and their lines in tableitem, joined on the order id and
         /// numbered by indexid. tableid is the table's optioncode in systemoption under
-        /// TREATMENT_TABLE. States are compared as the string of the enum's int value.
+        /// Eoption.TABLE. States are compared as the string of the enum's int value.
         /// </summary>
         public Table(Config config): base(config) {}
 
@@ -746,7 +746,7 @@ namespace SynoDex.DAL.Objects
                 string menuid = dtTableItem.Rows[0]["menuid"].ToString();
 
                 // Quantities are compared as doubles. An equal amount cancels the whole line.
-                bool oldFalg = double.Parse(number) == double.Parse(dtTableItem.Rows[0]["number"].ToString());
+                bool isWholeLine = double.Parse(number) == double.Parse(dtTableItem.Rows[0]["number"].ToString());
 
                 // Cancelling more than was ordered gives "-1025", and nothing is logged.
                 if (double.Parse(number) > double.Parse(dtTableItem.Rows[0]["number"].ToString()))
@@ -761,7 +761,7 @@ namespace SynoDex.DAL.Objects
 
                 if (menuitemstate == ((int)Emenuitemstate.UP).ToString() || menuitemstate == ((int)Emenuitemstate.DOWN).ToString())
                 {
-                    if (oldFalg)
+                    if (isWholeLine)
                     {
                         // A fully cancelled line that was UP or DOWN is kept with state CANCEL.
                         strSQL = " update a set a.state = '" + ((int)Emenuitemstate.CANCEL).ToString() + "' from tableitem a where a.id = @id and a.indexid = " + indexId.ToString();
@@ -776,7 +776,7 @@ namespace SynoDex.DAL.Objects
                 }
                 else if (menuitemstate == ((int)Emenuitemstate.NEW).ToString())
                 {
-                    if (oldFalg)
+                    if (isWholeLine)
                     {
                         // A full cancel of a NEW line marks it DELETE through RemoveItem.
                         result = Factory.GetTable().RemoveItem(tableid, indexId) ? "1" : "0";
@@ -827,7 +827,7 @@ namespace SynoDex.DAL.Objects
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @"      )" + 
                     @"      a left join tableitem b on a.id = b.id "+
-                    @"     and b.largess <> '1' and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') " +
+                    @"     and b.largess <> '1' and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)Emenuitemstate.CANCEL + "') " +
                     @"    and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') in (select setting from setting where identifier = 'BillItemValidState') group by a.id,a.tableid " +
                     @"     )  " +
                     @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  order by b.tableid,b.t,b.id  ";
@@ -835,13 +835,13 @@ namespace SynoDex.DAL.Objects
             System.Data.DataTable dtTable = this.DtQuery(strSQL, new[] { Param("@datetm", GetCurrentDatetm()), Param("@period", GetCurrentPeriod()) });
 
             // 除最高优先级，其他均删除
-            string tableid = "";
+            string previousOptionCode = "";
             // Rows are sorted by table id, then t, then order id. When a table has both an open
             // and a paid order, the open one comes first, and only the first row per optioncode is
             // kept.
             foreach (DataRow row in dtTable.Rows)
             {
-                if (row["optioncode"].ToString() == tableid)
+                if (row["optioncode"].ToString() == previousOptionCode)
                 {
                     // Delete marks a loaded row as deleted. AcceptChanges below removes the marked
                     // rows.
@@ -849,7 +849,7 @@ namespace SynoDex.DAL.Objects
                 }
                 else
                 {
-                    tableid = row["optioncode"].ToString();
+                    previousOptionCode = row["optioncode"].ToString();
                 }
             }
 
@@ -1002,7 +1002,7 @@ namespace SynoDex.DAL.Objects
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @"      )" + 
                     @"      a left join tableitem b on a.id = b.id " +
-                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
+                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
                     @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  "+
                     @" " + strDeskclass + " " +strState + " order by b.tableid,b.t,b.id  ";
@@ -1026,7 +1026,7 @@ namespace SynoDex.DAL.Objects
                     @"      select '2' as t,* from tableinfo where datetm = @datetm and state = '" + (int)Etableinfostate.CONSUME + "' and period = @period " +
                     @"      )" + 
                     @"      a left join tableitem b on a.id = b.id " +
-                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)(int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
+                    @"       and isnull(b.state,'" + (int)Emenuitemstate.NEW + "') not in ('" + (int)Emenuitemstate.DELETE + "','" + (int)Emenuitemstate.CANCEL + "') group by a.id,a.tableid " +
                     @"     )  " +
                     @"     b on a.optioncode = b.tableid where a.optionid = " + (int)Eoption.TABLE + @"  and a.optioncode = @tableId" +
                     @" order by b.tableid,b.t,b.id  ";
@@ -1311,17 +1311,17 @@ namespace SynoDex.DAL.Objects
                 // Each payment gets its own numbered parameters (@paytype1, @cash1, @paytype2,
                 // ...) because all inserts share one batch and a repeated name would clash. The
                 // pay indexid follows the order of the pairs in paystyle.
-                string[] style2;
+                string[] payPair;
                 foreach (string styleitem in styles)
                 {
-                    style2 = styleitem.Split('_');
-                    dtStyle = Factory.GetSystemOption().GetSystemOptionByOptionCode(Eoption.PAYSTYLE, style2[0]);
+                    payPair = styleitem.Split('_');
+                    dtStyle = Factory.GetSystemOption().GetSystemOptionByOptionCode(Eoption.PAYSTYLE, payPair[0]);
                     // Pay rows hang off the order id, which is also the sale id.
                     strSQL = strSQL + " insert into pay(saleid,indexid,paytype,cash,exchangerate) "
                         + " select id," + i.ToString() + ",@paytype" + i.ToString() + ",@cash" + i.ToString() + "," + dtStyle.Rows[0]["reserve1"].ToString() + " from tableinfo where  "
                         + "  tableid = @tableid and state <> '" + ((int)Etableinfostate.CONSUME).ToString() + "' " + TranError;
-                    parameters.Add(Param("@paytype" + i.ToString(), style2[0]));
-                    parameters.Add(Param("@cash" + i.ToString(), style2[1]));
+                    parameters.Add(Param("@paytype" + i.ToString(), payPair[0]));
+                    parameters.Add(Param("@cash" + i.ToString(), payPair[1]));
                     i++;
                 }
 
@@ -1791,7 +1791,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public string GetLargess(string tableid, string indexid)
         {
-            string tableinfoId = GetTableInfoCurrentIdByTableId(tableid); ;
+            string tableinfoId = GetTableInfoCurrentIdByTableId(tableid);
             string strSQL = " select largess from tableitem a where a.id = @id and a.indexid = @indexid";
             return this.ScalarQuery(strSQL, new[] { Param("@id", tableinfoId), Param("@indexid", indexid) }).ToString();
         }
@@ -1864,7 +1864,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public string GetPause(string tableid, string indexid)
         {
-            string tableinfoId = GetTableInfoCurrentIdByTableId(tableid); ;
+            string tableinfoId = GetTableInfoCurrentIdByTableId(tableid);
             string strSQL = " select pause from tableitem a where a.id = @id and a.indexid = @indexid";
             return this.ScalarQuery(strSQL, new[] { Param("@id", tableinfoId), Param("@indexid", indexid) }).ToString();
         }
@@ -2064,7 +2064,7 @@ namespace SynoDex.DAL.Objects
         {
             try
             {
-                string tableinfoId = GetTableInfoCurrentIdByTableId(tableid); ;
+                string tableinfoId = GetTableInfoCurrentIdByTableId(tableid);
 
                 // isnull makes the first hurry count 1.
                 string strSQL = " update tableitem set hurry = isnull(hurry,0) + 1 where id = @id and indexid = @indexid";
@@ -2322,7 +2322,7 @@ namespace SynoDex.DAL.Objects
                             + @" isnull(e.id,'') as memberid,isnull(e.name,'') as membername,isnull(z.optionname,'') as level,a.rebate,a.total as integral "
                             + @" from sale a left join member e on a.memberid = e.id left join systemoption z on e.level = z.optioncode and z.optionid = " + (int)Eoption.MEMBERLEVEL
                             + @"  ,systemoption b,pb_staff c,pb_staff d "
-                            + @" where a.tableid = b.optioncode and b.optionid  = 10 "
+                            + @" where a.tableid = b.optioncode and b.optionid  = " + (int)Eoption.TABLE + " "
                             + @" and a.useridopen = c.pb_login_id "
                             + @" and a.useridcashier = d.pb_login_id "
                             + @" and a.id = @id ";
@@ -2351,8 +2351,8 @@ namespace SynoDex.DAL.Objects
             string id;
             int indexid;
             string strSQL;
-            DataTable dtMenu;
-            DataTable dtItem;
+            DataTable dtTableItem;
+            DataTable dtTableInfo;
             try
             {
 
@@ -2360,11 +2360,11 @@ namespace SynoDex.DAL.Objects
                 // and the next two are the item index. Example: "ABCDEFGHIJ05" gives order
                 // "20ABCDEFGHIJ" and index 5. A shorter id or a non-numeric index throws and gives
                 // "-1049".
-                id = ("20").ToString() + servingId.Substring(0, 10);
+                id = "20" + servingId.Substring(0, 10);
                 indexid = int.Parse(servingId.Substring(10, 2));
                 strSQL = " select * from tableitem where id = @id and indexid = " + indexid.ToString() + " ";
-                dtMenu = this.DtQuery(strSQL, new[] { Param("@id", id) });
-                if (dtMenu.Rows.Count == 0)
+                dtTableItem = this.DtQuery(strSQL, new[] { Param("@id", id) });
+                if (dtTableItem.Rows.Count == 0)
                 {
                     return "-1049";
                 }
@@ -2372,14 +2372,14 @@ namespace SynoDex.DAL.Objects
 	            // tableid is filled before the servingtime check, so the caller gets the table
 	            // even when "-1050" is returned. It stays "" when table, period or waiter do not
 	            // resolve in GetTableInfoByInfoId.
-	            dtItem = GetTableInfoByInfoId(id);
-                if (dtItem != null && dtItem.Rows.Count > 0)
+	            dtTableInfo = GetTableInfoByInfoId(id);
+                if (dtTableInfo != null && dtTableInfo.Rows.Count > 0)
                 {
-                    tableid = dtItem.Rows[0]["tableid"].ToString();
+                    tableid = dtTableInfo.Rows[0]["tableid"].ToString();
                 }
 
                 // An item that already has a servingtime is not updated again.
-                if (dtMenu.Rows[0]["servingtime"] != System.DBNull.Value)
+                if (dtTableItem.Rows[0]["servingtime"] != System.DBNull.Value)
                 {
                     return "-1050";
                 }
@@ -2412,7 +2412,7 @@ namespace SynoDex.DAL.Objects
             string strSQL;
 
             // servingId has the same layout as in ProcessServing.
-            id = ("20").ToString() + servingId.Substring(0, 10);
+            id = "20" + servingId.Substring(0, 10);
             indexid = int.Parse(servingId.Substring(10, 2));
             // The last column is the whole minutes between confirmation and serving. Only items
             // already served are returned.
@@ -2443,7 +2443,7 @@ namespace SynoDex.DAL.Objects
         /// <returns></returns>
         public string GetCurrentPeriod()
         {
-            // Each OPERATE_PERIOD option holds its start and end as "HH:mm" in reserve1 and
+            // Each Eoption.PERIOD option holds its start and end as "HH:mm" in reserve1 and
             // reserve2.
             DataTable dt = Factory.GetSystemOption().GetSystemOptionByOptionId((int)Eoption.PERIOD);
             // Both sides are placed on the fixed day 1900-01-01, so only the time of day is
