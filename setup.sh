@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs what is missing (as root, with apt-get), starts MariaDB and makes the synodex database
-# (005_SynoDexDAL/synodex.sql) with the user that the .config files' ConnectString names.
+# (SynoDex.DAL/synodex.sql) with the user that the .config files' ConnectString names.
 # "setup.sh --reload" loads the script again over an existing database, which empties it.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -24,5 +24,5 @@ mysql -e "create database if not exists synodex character set utf8mb4 collate ut
   grant all on synodex.* to 'ecookbook'@'localhost';
   grant all on synodex.* to 'ecookbook'@'127.0.0.1';"
 if [ "${1:-}" = "--reload" ] || [ "$(mysql -N synodex -e 'show tables' | wc -l)" = 0 ]; then
-  mysql synodex < 005_SynoDexDAL/synodex.sql
+  mysql synodex < SynoDex.DAL/synodex.sql
 fi

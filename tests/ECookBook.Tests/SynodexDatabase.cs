@@ -6,7 +6,7 @@ using System.Text;
 namespace ECookBook.Tests
 {
     /// <summary>
-    /// The synodex database made afresh from 005_SynoDexDAL/synodex.sql, then filled with the given
+    /// The synodex database made afresh from SynoDex.DAL/synodex.sql, then filled with the given
     /// SQL, through the mysql client (as root on this machine, as setup.sh leaves it).
     /// </summary>
     public static class SynodexDatabase
@@ -15,7 +15,7 @@ namespace ECookBook.Tests
 
         public static void Create(string rows)
         {
-            string script = File.ReadAllText(Path.Combine(RepositoryRoot, "005_SynoDexDAL/synodex.sql"));
+            string script = File.ReadAllText(Path.Combine(RepositoryRoot, "SynoDex.DAL/synodex.sql"));
             ProcessStartInfo start = new ProcessStartInfo("mysql", "--default-character-set=utf8mb4 synodex")
             {
                 UseShellExecute = false,

@@ -1,6 +1,6 @@
 -- SynoDex database for MariaDB: the tables, v_* views and synodex.* functions that
--- the SynoDex DAL (005_SynoDexDAL) uses. Loaded by .ci/run and the README's command:
---   mysql synodex < 005_SynoDexDAL/synodex.sql
+-- the SynoDex DAL (SynoDex.DAL) uses. Loaded by .ci/run and the README's command:
+--   mysql synodex < SynoDex.DAL/synodex.sql
 -- into an existing database named synodex. Re-runnable: it drops and recreates everything.
 
 SET NAMES utf8mb4 COLLATE utf8mb4_general_ci;
