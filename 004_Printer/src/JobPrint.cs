@@ -38,14 +38,11 @@ namespace Printer
         /// The first job for a printerId creates a printer through Factory only to learn its
         /// Identity.
         /// </summary>
-        public void AddJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        public void AddJob(string printerId, Printer.PrintObject printObject)
         {
             if (!hbPrintIdentity.ContainsKey(printerId))
             {
-                global::Printer.Printer.BasePrinter printer = null;
-
-                printer = Factory.GetPrint(printerId);
-                hbPrintIdentity.Add(printerId, printer.Identity);
+                hbPrintIdentity.Add(printerId, Factory.GetPrint(printerId).Identity);
             }
             RunPrinterThread(printerId); //顺便将线程运行起来，它不会影响本次任务添加队列
             Queue printerJobQueue = null;
@@ -72,7 +69,7 @@ namespace Printer
         /// Dequeue throws on an empty queue. That is caught and null is returned, which the worker
         /// treats as nothing to do.
         /// </summary>
-        public global::Printer.Printer.PrintObject DequeueJob(string printerId)
+        public Printer.PrintObject DequeueJob(string printerId)
         {
             Queue printerJobQueue=(Queue)hbQueue[hbPrintIdentity[printerId]];
             if (printerJobQueue != null)
@@ -81,10 +78,10 @@ namespace Printer
                 {
                     Monitor.Enter(printerJobQueue);
 
-                    global::Printer.Printer.PrintObject printObject = null;
+                    Printer.PrintObject printObject = null;
                     try
                     {
-                        printObject = (global::Printer.Printer.PrintObject)printerJobQueue.Dequeue();
+                        printObject = (Printer.PrintObject)printerJobQueue.Dequeue();
                     }
                     catch (Exception)
                     {
@@ -108,21 +105,21 @@ namespace Printer
         /// </summary>
         public void RunPrinterThread(string printerId)
         {
-            Thread thrad = null;
+            Thread thread = null;
             
             if (!hbThread.Contains(hbPrintIdentity[printerId]))
             {
-                thrad =  new Thread(new ThreadStart(ThreadRunFunction));
-                thrad.Name = hbPrintIdentity[printerId].ToString();
-                hbThread[hbPrintIdentity[printerId]] = thrad;
+                thread =  new Thread(new ThreadStart(ThreadRunFunction));
+                thread.Name = hbPrintIdentity[printerId].ToString();
+                hbThread[hbPrintIdentity[printerId]] = thread;
             }
-            thrad = (Thread)hbThread[hbPrintIdentity[printerId]];
+            thread = (Thread)hbThread[hbPrintIdentity[printerId]];
 
-            lock (thrad)
+            lock (thread)
             {
-                if (thrad.ThreadState != System.Threading.ThreadState.Running && thrad.ThreadState != System.Threading.ThreadState.Suspended && thrad.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
+                if (thread.ThreadState != System.Threading.ThreadState.Running && thread.ThreadState != System.Threading.ThreadState.Suspended && thread.ThreadState != System.Threading.ThreadState.WaitSleepJoin)
                 {
-                    thrad.Start();
+                    thread.Start();
                 }
             }
         }
@@ -178,10 +175,10 @@ namespace Printer
         /// </summary>
         public string GetPrinterIdByIdentify(string identity)
         {
-            foreach(DictionaryEntry s in hbPrintIdentity)
+            foreach(DictionaryEntry entry in hbPrintIdentity)
             {
-                string key = s.Key.ToString();
-                if (identity == s.Value.ToString())
+                string key = entry.Key.ToString();
+                if (identity == entry.Value.ToString())
                 {
                     return key;
                 }
@@ -191,16 +188,16 @@ namespace Printer
 
         private void ThreadRunFunction()
         {
-            string idy = Thread.CurrentThread.Name;
+            string identity = Thread.CurrentThread.Name;
 
-            string printerId = GetPrinterIdByIdentify(idy);
+            string printerId = GetPrinterIdByIdentify(identity);
 
             
             while (true)
             {
                 lock (printerId)
                 {
-                    global::Printer.Printer.PrintObject obj = DequeueJob(printerId);
+                    Printer.PrintObject obj = DequeueJob(printerId);
                     if (obj != null)
                     {
                         ExecuteJob(printerId, obj);
@@ -209,7 +206,7 @@ namespace Printer
                     Trace.WriteLine("222222222222222222=" + (obj == null ? "null" : " okok "));
                 }
                 // Polls every 400 ms, so a new job can wait up to that long before printing.
-                System.Threading.Thread.Sleep(400);
+                Thread.Sleep(400);
             }
         }
 
@@ -224,12 +221,12 @@ namespace Printer
             while (true)
             {
 
-                int sc = 0;
+                int pendingCount = 0;
                 Monitor.Enter(errorQueue);
-                sc = errorQueue.Count;
+                pendingCount = errorQueue.Count;
                 Monitor.Exit(errorQueue);
 
-                if (sc > 0)
+                if (pendingCount > 0)
                 {
                     emptyCount = 0;
                 }
@@ -238,29 +235,29 @@ namespace Printer
                     emptyCount++;
                 }
 
-                // sc is a snapshot. After a removal, i steps back and sc is refreshed, so the next
-                // entry, now at index i, is not skipped.
-                for (int i = 0; i < sc; i++)
+                // pendingCount is a snapshot. After a removal, i steps back and pendingCount is
+                // refreshed, so the next entry, now at index i, is not skipped.
+                for (int i = 0; i < pendingCount; i++)
                 {
                     Monitor.Enter(errorQueue);
-                    ErrorJob er = errorQueue[i];
+                    ErrorJob job = errorQueue[i];
                     Monitor.Exit(errorQueue);
 
 
-                    bool ok = ExecuteJob(er.PrinterId, er.PrintObject, false);
-                    er.RetryCount++;
+                    bool ok = ExecuteJob(job.PrinterId, job.PrintObject, false);
+                    job.RetryCount++;
 
-                    if (ok || er.RetryCount > 100)
+                    if (ok || job.RetryCount > 100)
                     {
                         Monitor.Enter(errorQueue);
                         errorQueue.Remove(errorQueue[i]);
                         i--;
-                        sc = errorQueue.Count;
+                        pendingCount = errorQueue.Count;
                         Monitor.Exit(errorQueue);
                     }
                 }
 
-                System.Threading.Thread.Sleep(10000);
+                Thread.Sleep(10000);
 
                 // After 12 passes in a row with an empty list (about 120 s) the thread ends, unless a
                 // job failed during the last sleep. Clearing errorThread under the list's lock lets
@@ -279,53 +276,53 @@ namespace Printer
             }
         }
 
-        private bool ExecuteJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        private bool ExecuteJob(string printerId, Printer.PrintObject printObject)
         {
             return ExecuteJob(printerId, printObject, true);
         }
 
         /// <summary>
-        /// A job of any type not listed leaves suc true and counts as printed. The printer is
+        /// A job of any type not listed leaves success true and counts as printed. The printer is
         /// looked up through Factory on every call. An exception from the lookup or from data of
         /// the wrong type fails the job like a printer error, so the calling thread lives on.
         /// </summary>
-        private bool ExecuteJob(string printerId, global::Printer.Printer.PrintObject printObject, bool ifErrorRetry)
+        private bool ExecuteJob(string printerId, Printer.PrintObject printObject, bool ifErrorRetry)
         {
-            bool suc = true;
+            bool success = true;
 
             try
             {
-                if (printObject.Type == global::Printer.Printer.PrintType.BARCODE)
+                if (printObject.Type == Printer.PrintType.BARCODE)
                 {
-                    suc = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
+                    success = Factory.GetPrint(printerId).PrintCodebar((CookBar)printObject.Data);
                 }
-                else if (printObject.Type == global::Printer.Printer.PrintType.BILLLIST)
+                else if (printObject.Type == Printer.PrintType.BILLLIST)
                 {
-                    suc = Factory.GetPrint(printerId).PrintBillList((BillList)printObject.Data);
+                    success = Factory.GetPrint(printerId).PrintBillList((BillList)printObject.Data);
                 }
-                else if (printObject.Type == global::Printer.Printer.PrintType.BILL)
+                else if (printObject.Type == Printer.PrintType.BILL)
                 {
-                    suc = Factory.GetPrint(printerId).PrintBill((Bill)printObject.Data);
+                    success = Factory.GetPrint(printerId).PrintBill((Bill)printObject.Data);
                 }
-                else if (printObject.Type == global::Printer.Printer.PrintType.BILLORDER)
+                else if (printObject.Type == Printer.PrintType.BILLORDER)
                 {
-                    suc = Factory.GetPrint(printerId).PrintOrder((BillOrder)printObject.Data);
+                    success = Factory.GetPrint(printerId).PrintOrder((BillOrder)printObject.Data);
                 }
             }
             catch (Exception)
             {
-                suc = false;
+                success = false;
             }
 
-            if (!suc)
+            if (!success)
             {
                 if (ifErrorRetry)
                 {
                     // Only first-time failures reach the retry list, and that list is shared by
                     // all printers.
-                    ErrorJob e = new ErrorJob(printerId,printObject);
+                    ErrorJob errorJob = new ErrorJob(printerId,printObject);
                     Monitor.Enter(errorQueue);
-                    errorQueue.Add(e);
+                    errorQueue.Add(errorJob);
                     Monitor.Exit(errorQueue);
 
                     RunErrorRetryThread();
@@ -333,7 +330,7 @@ namespace Printer
                 
             }
 
-            return suc;
+            return success;
         }
     }
 
@@ -356,15 +353,15 @@ namespace Printer
             set { printerId = value; }
         }
         private string printerId="";
-        private global::Printer.Printer.PrintObject printObject=null;
+        private Printer.PrintObject printObject=null;
 
-        public global::Printer.Printer.PrintObject PrintObject
+        public Printer.PrintObject PrintObject
         {
             get { return printObject; }
             set { printObject = value; }
         }
 
-        public ErrorJob(string printerId, global::Printer.Printer.PrintObject printObject)
+        public ErrorJob(string printerId, Printer.PrintObject printObject)
         {
             this.printerId = printerId;
             this.printObject = printObject;
