@@ -76,19 +76,19 @@ namespace Printer.Printer
                     // "host:port". Without a port the configured default is used, and parts after
                     // a second colon are ignored.
                     string printType = dt.Rows[0]["reserve2"].ToString();
-                    string printIp = dt.Rows[0]["reserve1"].ToString();
+                    string printerAddress = dt.Rows[0]["reserve1"].ToString();
                     string serverIp = "127.0.0.1";
                     string serverPort;
-                    if (printIp.IndexOf(":") < 0)
+                    if (printerAddress.IndexOf(":") < 0)
                     {
-                        serverIp = printIp;
+                        serverIp = printerAddress;
                         serverPort = Config.Configure.DEFAULTPRINTPORT;
                     }
                     else
                     {
-                        string[] sip = printIp.Split(':');
-                        serverIp = sip[0];
-                        serverPort = sip[1];
+                        string[] addressParts = printerAddress.Split(':');
+                        serverIp = addressParts[0];
+                        serverPort = addressParts[1];
                     }
                     // The format is type__host__port. A match below reuses the existing instance,
                     // so one physical printer keeps a single connection object.
@@ -97,7 +97,6 @@ namespace Printer.Printer
                     bool isContain = false;
                     foreach (DictionaryEntry de in PrintCollections)
                     {
-                        var key = de.Key.ToString();
                         var p = ((BasePrinter) de.Value);
                         if (identity == p.Identity)
                         {
@@ -117,16 +116,16 @@ namespace Printer.Printer
                             PrintCollections.Add(id, gp);
                             break;
                         case "POS58N":
-                            POS58N gpp = new POS58N(serverIp, serverPort);
-                            gpp.Identity = identity;
-                            PrintCollections.Add(id, gpp);
+                            POS58N pos = new POS58N(serverIp, serverPort);
+                            pos.Identity = identity;
+                            PrintCollections.Add(id, pos);
                             break;
                         // Unknown types get a NOPRINT that still carries the identity, and the id
                         // stays mapped to it.
                         default:
-                            NOPRINT t = new NOPRINT();
-                            t.Identity = identity;
-                            PrintCollections.Add(id, t);
+                            NOPRINT noPrint = new NOPRINT();
+                            noPrint.Identity = identity;
+                            PrintCollections.Add(id, noPrint);
                             break;
                     }
                 }

@@ -38,7 +38,7 @@ namespace Printer.Printer
             try
             {
                 //To check the connection
-                var f = clientSocket.LingerState.Enabled == false;
+                bool lingerEnabled = clientSocket.LingerState.Enabled;
                 return true;
             }
             catch (SocketException)
@@ -67,11 +67,10 @@ namespace Printer.Printer
                 ConntectPrinter();
 
                 //To check the connection
-                var f = clientSocket.LingerState.Enabled == false;
+                bool lingerEnabled = clientSocket.LingerState.Enabled;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 49};
-                clientSocket.Send(begin);
+                clientSocket.Send(new byte[] {0x1B, 0x61, 49});
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
                 //8X8
@@ -115,7 +114,7 @@ namespace Printer.Printer
                     // A name that does not fit 18 columns gets its own line of up to 30. The rest
                     // of the name, or 18 blanks if nothing is left, then fills the name column of
                     // the quantity and price row.
-                    if ((title.Trim() != c.MenuName.Trim()))
+                    if (title.Trim() != c.MenuName.Trim())
                     {
                         title = Utility.SnapString(c.MenuName, 30, false);
                         clientSocket.Send(Encoding.Default.GetBytes(title));
@@ -125,7 +124,7 @@ namespace Printer.Printer
                         title = "";
                         // len is the character count of the first line, so the remainder resumes
                         // right after what was already printed.
-                        if ((c.MenuName.Length > len))
+                        if (c.MenuName.Length > len)
                         {
                             title = Utility.SnapString(c.MenuName.Substring(len), 18);
                         }
@@ -164,7 +163,7 @@ namespace Printer.Printer
                 // the last entry, so three payments give two lines, the second holding one entry.
                 for (var i = 0; i < bill.Pays.Count; i++)
                 {
-                    if ((i%2 == 0))
+                    if (i%2 == 0)
                     {
                         title = "";
                     }
@@ -174,7 +173,7 @@ namespace Printer.Printer
                     }
                     title += Utility.SnapString(bill.Pays[i].PayName + ":" + bill.Pays[i].PayReal.ToString("0") +
                                                 (bill.Pays[i].PayRate == 1 ? "" : "(折现)"), i%2 == 0 ? 16 : 15);
-                    if ((i%2 == 1 || i == bill.Pays.Count - 1))
+                    if (i%2 == 1 || i == bill.Pays.Count - 1)
                     {
                         clientSocket.Send(Encoding.Default.GetBytes(title));
                         //回车
@@ -184,7 +183,7 @@ namespace Printer.Printer
                 //空格
                 clientSocket.Send(Encoding.Default.GetBytes("--------------------------------"));
                 // The member block and points are printed only when Member is non-empty.
-                if ((bill.Member != ""))
+                if (bill.Member != "")
                 {
                     title = Utility.SnapString("会员:" + bill.Member, 16) + " ";
                     title += Utility.SnapString("级别:" + bill.Memberlevel, 15);
@@ -236,7 +235,7 @@ namespace Printer.Printer
             {
                 ConntectPrinter();
                 //To check the connection
-                var f = clientSocket.LingerState.Enabled == false;
+                bool lingerEnabled = clientSocket.LingerState.Enabled;
                 //设置条码显示位置
                 var src = Encoding.ASCII.GetBytes(cookbar.CodeNumber);
                 // Four command bytes are followed by exactly 13 data bytes, matching the length
@@ -295,11 +294,10 @@ namespace Printer.Printer
             {
                 ConntectPrinter();
                 //To check the connection
-                var f = clientSocket.LingerState.Enabled == false;
+                bool lingerEnabled = clientSocket.LingerState.Enabled;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 49};
-                clientSocket.Send(begin);
+                clientSocket.Send(new byte[] {0x1B, 0x61, 49});
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
                 //8X8
@@ -337,7 +335,7 @@ namespace Printer.Printer
                 foreach (var c in bill.Items)
                 {
                     title = Utility.SnapString(c.MenuName, 18);
-                    if ((title.Trim() != c.MenuName.Trim()))
+                    if (title.Trim() != c.MenuName.Trim())
                     {
                         title = Utility.SnapString(c.MenuName, 30, false);
                         clientSocket.Send(Encoding.Default.GetBytes(title));
@@ -345,7 +343,7 @@ namespace Printer.Printer
                         clientSocket.Send(new byte[] {0x0A});
                         int len = title.Length;
                         title = "";
-                        if ((c.MenuName.Length > len))
+                        if (c.MenuName.Length > len)
                         {
                             title = Utility.SnapString(c.MenuName.Substring(len), 18);
                         }
@@ -379,7 +377,7 @@ namespace Printer.Printer
                     clientSocket.Send(new byte[] {0x0A});
                 }
 
-                if ((bill.Member != ""))
+                if (bill.Member != "")
                 {
                     title = Utility.SnapString("会员:" + bill.Member, 16) + " ";
                     title += Utility.SnapString("级别:" + bill.Memberlevel, 15);
@@ -395,7 +393,7 @@ namespace Printer.Printer
                 string sn = "";
                 // The bill number appears only for members. Otherwise the last line is just
                 // "[table]".
-                if ((bill.Member != ""))
+                if (bill.Member != "")
                 {
                     sn = "单号:" + bill.BillId;
                 }
@@ -428,11 +426,10 @@ namespace Printer.Printer
             {
                 ConntectPrinter();
                 //To check the connection
-                bool b = clientSocket.LingerState.Enabled == false;
+                bool lingerEnabled = clientSocket.LingerState.Enabled;
                 //send data 
                 //居中
-                byte[] begin = new byte[] {0x1B, 0x61, 49};
-                clientSocket.Send(begin);
+                clientSocket.Send(new byte[] {0x1B, 0x61, 49});
                 //回车
                 clientSocket.Send(new byte[] {0x0A});
                 //8X8
@@ -470,18 +467,18 @@ namespace Printer.Printer
                 foreach (var c in bill.Items)
                 {
                     title = Utility.SnapString(c.MenuName, 18);
-                    if ((title.Trim() != c.MenuName.Trim()))
+                    if (title.Trim() != c.MenuName.Trim())
                     {
                         title = Utility.SnapString(c.MenuName, 30, false);
                         clientSocket.Send(Encoding.Default.GetBytes(title));
                         //回车
                         clientSocket.Send(new byte[] {0x0A});
 
-                        var j = title.Length;
+                        var len = title.Length;
                         title = "";
-                        if ((c.MenuName.Length > j))
+                        if (c.MenuName.Length > len)
                         {
-                            title = Utility.SnapString(c.MenuName.Substring(j), 18);
+                            title = Utility.SnapString(c.MenuName.Substring(len), 18);
                         }
                         else
                         {

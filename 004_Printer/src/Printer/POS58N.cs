@@ -44,7 +44,7 @@ namespace Printer.Printer
         /// </summary>
         public override bool PrintBill(Bill bill)
         {
-            byte[] str;
+            byte[] bytes;
 
             try
             {
@@ -54,23 +54,23 @@ namespace Printer.Printer
 
                 // Control sequences sent before the header. PrintBillList and PrintOrder send the
                 // same three in the same order.
-                str=new byte[2];
-                str[0] =27;
-                str[1] =64;
-                clientSocket.Send(str);
+                bytes=new byte[2];
+                bytes[0] =27;
+                bytes[1] =64;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 28;
-                str[1] = 38;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 28;
+                bytes[1] = 38;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 27;
-                str[1] = 14;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 27;
+                bytes[1] = 14;
+                clientSocket.Send(bytes);
 
-                str = Encoding.Default.GetBytes(bill.Header);
-                clientSocket.Send(str);
+                bytes = Encoding.Default.GetBytes(bill.Header);
+                clientSocket.Send(bytes);
                 clientSocket.Send(new byte[1] { 10 });
 
                 string tmpString = "";
@@ -243,7 +243,7 @@ namespace Printer.Printer
                 // Control bytes sent before the barcode data.
                 clientSocket.Send(new byte[3] { 29, 104, 162 });
 
-                byte[] b = Encoding.ASCII.GetBytes(cookbar.CodeNumber);
+                byte[] codeBytes = Encoding.ASCII.GetBytes(cookbar.CodeNumber);
                 // this is b/w barcode printing
 
                 byte[] blk = new byte[17];
@@ -254,14 +254,12 @@ namespace Printer.Printer
                 blk[2] = 67;
                 blk[3] = 13;
 
-                int ij = 0;
-
                 // Codes shorter than 13 ASCII bytes leave zero bytes at the end. Longer codes are
                 // cut to 13 here but still printed in full as text below. Non-ASCII characters
                 // become '?' when encoded.
-                for (ij = 0; ij < b.Length && ij<13; ij++)
+                for (int i = 0; i < codeBytes.Length && i<13; i++)
                 {
-                    blk[ij + 4] = b[ij];
+                    blk[i + 4] = codeBytes[i];
                 
                 }
                 clientSocket.Send(blk);
@@ -311,29 +309,29 @@ namespace Printer.Printer
         /// </summary>
         public override bool PrintBillList(BillList bill)
         {
-            byte[] str;
+            byte[] bytes;
 
             try
             {
                 bool lingerEnabled = clientSocket.LingerState.Enabled;
 
-                str = new byte[2];
-                str[0] = 27;
-                str[1] = 64;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 27;
+                bytes[1] = 64;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 28;
-                str[1] = 38;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 28;
+                bytes[1] = 38;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 27;
-                str[1] = 14;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 27;
+                bytes[1] = 14;
+                clientSocket.Send(bytes);
 
-                str = Encoding.Default.GetBytes(bill.Header);
-                clientSocket.Send(str);
+                bytes = Encoding.Default.GetBytes(bill.Header);
+                clientSocket.Send(bytes);
                 clientSocket.Send(new byte[1] { 10 });
 
                 string tmpString = "";
@@ -445,29 +443,29 @@ namespace Printer.Printer
         /// </summary>
         public override bool PrintOrder(BillOrder bill)
         {
-            byte[] str;
+            byte[] bytes;
 
             try
             {
                 bool lingerEnabled = clientSocket.LingerState.Enabled;
 
-                str = new byte[2];
-                str[0] = 27;
-                str[1] = 64;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 27;
+                bytes[1] = 64;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 28;
-                str[1] = 38;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 28;
+                bytes[1] = 38;
+                clientSocket.Send(bytes);
 
-                str = new byte[2];
-                str[0] = 27;
-                str[1] = 14;
-                clientSocket.Send(str);
+                bytes = new byte[2];
+                bytes[0] = 27;
+                bytes[1] = 14;
+                clientSocket.Send(bytes);
 
-                str = Encoding.Default.GetBytes(bill.Header);
-                clientSocket.Send(str);
+                bytes = Encoding.Default.GetBytes(bill.Header);
+                clientSocket.Send(bytes);
                 clientSocket.Send(new byte[1] { 10 });
 
                 string tmpString = "";

@@ -35,15 +35,15 @@ namespace Printer.Printer
             System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();
             int tempLen = 0;
             String tempString = "";
-            int hasChinese = 0;
-            byte[] s = ascii.GetBytes(inputString);
-            for (int i = 0; i < s.Length; i++)
+            int lastCharWidth = 0;
+            byte[] bytes = ascii.GetBytes(inputString);
+            for (int i = 0; i < bytes.Length; i++)
             {
                 if (tempLen >= len)
                 {
                     break;
                 }
-                if ((int)s[i] == 63)
+                if (bytes[i] == 63)
                 {
                     tempLen += 2;
                 }
@@ -51,7 +51,7 @@ namespace Printer.Printer
                 {
                     tempLen += 1;
                 }
-                hasChinese = (int)s[i] == 63 ? 2 : 1;
+                lastCharWidth = bytes[i] == 63 ? 2 : 1;
                 try
                 {
                     tempString += inputString.Substring(i, 1);
@@ -69,7 +69,7 @@ namespace Printer.Printer
                     // When text was cut, the last kept character is replaced by "." if its width
                     // is 1, otherwise by "..", so the width stays the same. Example: "abcdef" with
                     // len 4 keeps "abcd" and returns "abc.".
-                    tempString = tempString.Substring(0, tempString.Length - 1) + (hasChinese == 1 ? "." : "..");
+                    tempString = tempString.Substring(0, tempString.Length - 1) + (lastCharWidth == 1 ? "." : "..");
                 }
             }
 

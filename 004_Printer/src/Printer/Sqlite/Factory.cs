@@ -50,12 +50,12 @@ namespace Printer.Printer.Sqlite
             // Returns the first id whose printer has this identity, or "". Shared instances mean
             // several ids can match, and Hashtable order decides which one is returned.
             String key ;
-            BasePrinter PInstance;
+            BasePrinter printer;
             foreach(DictionaryEntry entry in PrintCollections)
             {
                 key = entry.Key.ToString();
-                PInstance = (BasePrinter)entry.Value;
-                if (identity == PInstance.Identity)
+                printer = (BasePrinter)entry.Value;
+                if (identity == printer.Identity)
                 {
                     return key;
                 }
@@ -78,17 +78,17 @@ namespace Printer.Printer.Sqlite
                 {
                     PrintInfo[id] = result.Rows[0];
                     String printerType = result.Rows[0]["printerdevice"].ToString();
-                    String printerconnection = result.Rows[0]["printeraddress"].ToString();
+                    String printerAddress = result.Rows[0]["printeraddress"].ToString();
 
                     String ip = "";
                     String port = "";
                     // "host:9100" gives ip host and port 9100. Without a colon the configured
                     // default port is used, and anything after a second colon is dropped.
-                    String[] array = printerconnection.Split(':');
-                    ip = array[0];
-                    if (array.Length > 1)
+                    String[] addressParts = printerAddress.Split(':');
+                    ip = addressParts[0];
+                    if (addressParts.Length > 1)
                     {
-                        port = array[1];
+                        port = addressParts[1];
                     }
                     else
                     {
@@ -100,11 +100,10 @@ namespace Printer.Printer.Sqlite
                     bool added = false;
                     foreach (DictionaryEntry entry in PrintCollections)
                     {
-                        String key = entry.Key.ToString();
-                        BasePrinter PInstance = (BasePrinter)entry.Value;
-                        if (identity == PInstance.Identity)
+                        BasePrinter printer = (BasePrinter)entry.Value;
+                        if (identity == printer.Identity)
                         {
-                            PrintCollections.Add(id, PInstance);
+                            PrintCollections.Add(id, printer);
                             added = true;
                             break;
                         }
