@@ -24,16 +24,15 @@ namespace QuadeLia
 		 */
 		public static bool SaveAsBitmap(Control control, string fileName)
 		{
-			Image img;
-			img = null;
-			System.Drawing.Graphics g = null;
+			Bitmap img = null;
+			Graphics g = null;
 			try
 			{
 				g = control.CreateGraphics();
 
 				img = new Bitmap(control.Width, control.Height);
 
-				control.DrawToBitmap( (Bitmap)img, new Rectangle(0, 0, control.Width, control.Height));
+				control.DrawToBitmap(img, new Rectangle(0, 0, control.Width, control.Height));
 		
 				img.Save(fileName);
 
@@ -162,10 +161,10 @@ namespace QuadeLia
 				new float[] {0, 0, 0, 0, 1}
 			};
 
-			ColorMatrix colorMatix = new ColorMatrix(colorMatrixElements);
+			ColorMatrix colorMatrix = new ColorMatrix(colorMatrixElements);
 
 			ImageAttributes imageAttributes = new ImageAttributes();
-			imageAttributes.SetColorMatrix(colorMatix, ColorMatrixFlag.Default,ColorAdjustType.Bitmap);
+			imageAttributes.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default,ColorAdjustType.Bitmap);
 			imageAttributes.SetWrapMode(wrapMode);
 
 			// The whole source image is stretched to fill rect.
