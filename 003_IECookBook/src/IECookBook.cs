@@ -17,35 +17,35 @@ namespace IECookBook
             // field.
             string optionMenu = menuRowString.Split('|')[1];
             //获取饺子菜的三个分类
-            MatchCollection matchs = optionRegex.Matches(optionMenu);
-            if (matchs.Count > 0)
+            MatchCollection matches = optionRegex.Matches(optionMenu);
+            if (matches.Count > 0)
             {
-                  string allTypeString = matchs[0].Groups[1].Value;
+                  string allTypeString = matches[0].Groups[1].Value;
                 string[] allType = allTypeString.Split('/');
-                foreach (string a in allType)
+                foreach (string segment in allType)
                 {
                     // A and B segments need a four-character code before the colon, so
                     // "A0012:pork" yields "pork".
-                    if (_type.ToUpper() == "A" && a.StartsWith("A", StringComparison.InvariantCultureIgnoreCase) && a.IndexOf(":") == 5)
+                    if (_type.ToUpper() == "A" && segment.StartsWith("A", StringComparison.InvariantCultureIgnoreCase) && segment.IndexOf(":") == 5)
                     {
-                        retString = a.Substring(6);
+                        retString = segment.Substring(6);
                         break;
                     }
-                    if (_type.ToUpper() == "B" && a.StartsWith("B", StringComparison.InvariantCultureIgnoreCase) && a.IndexOf(":") == 5)
+                    if (_type.ToUpper() == "B" && segment.StartsWith("B", StringComparison.InvariantCultureIgnoreCase) && segment.IndexOf(":") == 5)
                     {
-                        retString = a.Substring(6);
+                        retString = segment.Substring(6);
                         break;
                     }
-                    if (_type.ToUpper() == "C" && a.StartsWith("C:", StringComparison.InvariantCultureIgnoreCase))
+                    if (_type.ToUpper() == "C" && segment.StartsWith("C:", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        retString = a.Substring(2);
+                        retString = segment.Substring(2);
                         break;
                     }
                     // A single segment with no prefix counts as option A. The prefixed checks run
                     // first, so a lone "A0012:pork" still yields "pork"; a lone B or C segment is not A.
-                    if (_type.ToUpper() == "A" && allType.Length == 1 && !(a.StartsWith("B", StringComparison.InvariantCultureIgnoreCase) && a.IndexOf(":") == 5) && !a.StartsWith("C:", StringComparison.InvariantCultureIgnoreCase))
+                    if (_type.ToUpper() == "A" && allType.Length == 1 && !(segment.StartsWith("B", StringComparison.InvariantCultureIgnoreCase) && segment.IndexOf(":") == 5) && !segment.StartsWith("C:", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        retString = a;
+                        retString = segment;
                         break;
                     }
                 }
@@ -58,8 +58,8 @@ namespace IECookBook
         {
             // Strips codes like "A0012:" and every "C:", so "(A0012:pork/C:soy)" prints as
             // "(pork/soy)".
-            Regex mutReg = new Regex(@"[AB][0-9]{4}\:");
-            return mutReg.Replace(menuRowString, "").Replace("C:","");
+            Regex codeRegex = new Regex(@"[AB][0-9]{4}\:");
+            return codeRegex.Replace(menuRowString, "").Replace("C:","");
         }
 
     }
